@@ -49,13 +49,13 @@ namespace ZenvoDor
             ball = LoadModel("Beerpong/3Dstuff/Ball", Content, 0.65f, new Vector4(0, 10, -1.21f, 1));
 
             //Model of the crazy drunk.
-            beerCan_1   = LoadModel("Beerpong/3DStuff/Chaos/BeerCan_1", Content, 0.5f);
-            beerCan_2   = LoadModel("Beerpong/3DStuff/Chaos/BeerCan_2", Content, 0.5f);
-            beerCan_3   = LoadModel("Beerpong/3DStuff/Chaos/BeerCan_3", Content, 0.5f);
-            beerCan_4   = LoadModel("Beerpong/3DStuff/Chaos/BeerCan_4", Content, 0.5f);
-            BiB         = LoadModel("Beerpong/3DStuff/Chaos/BiB", Content, 0.55f);
-            beerBottle_1= LoadModel("Beerpong/3DStuff/Chaos/BeerBottle_1", Content, 0.55f);
-            beerBottle_2= LoadModel("Beerpong/3DStuff/Chaos/BeerBottle_2", Content, 0.55f);
+            beerCan_1   = LoadModel("Beerpong/3Dstuff/Chaos/BeerCan_1", Content, 0.5f);
+            beerCan_2   = LoadModel("Beerpong/3Dstuff/Chaos/BeerCan_2", Content, 0.5f);
+            beerCan_3   = LoadModel("Beerpong/3Dstuff/Chaos/BeerCan_3", Content, 0.5f);
+            beerCan_4   = LoadModel("Beerpong/3Dstuff/Chaos/BeerCan_4", Content, 0.5f);
+            BiB         = LoadModel("Beerpong/3Dstuff/Chaos/BiB", Content, 0.55f);
+            beerBottle_1= LoadModel("Beerpong/3Dstuff/Chaos/BeerBottle_1", Content, 0.55f);
+            beerBottle_2= LoadModel("Beerpong/3Dstuff/Chaos/BeerBottle_2", Content, 0.55f);
             pizzaBox    = LoadModel("Beerpong/3Dstuff/PizzaBox", Content, 0.45f);
             // Only the first can and first bottle model are passed to DrunkChaos. The other
             // variants are picked by subType when drawing.
