@@ -308,7 +308,9 @@ namespace ZenvoDor
             powerMeter.Draw(spriteBatch);
 
             string text = thrower.GetCurrentPlayer().playerName + " - " + thrower.teamName;
-            Vector2 position = new Vector2(viewport.Width / 2, 0.08f * viewport.Height);
+            // Low in the middle, where ReplayScreen shows the thrower too, clear of the titles
+            // of the screens drawn over the match.
+            Vector2 position = new Vector2(viewport.Width / 2, 0.92f * viewport.Height);
             Vector2 origin = playerNameFont.MeasureString(text) / 2;
             DrawString(2, spriteBatch, playerNameFont, text, position, origin, scale);
             spriteBatch.DrawString(playerNameFont, text, position, new Color(102, 204, 50), 0, origin, scale, 0, 0);
