@@ -31,9 +31,9 @@ namespace ZenvoDor.ContentPipeline
         const int OpenGLProfile = 0;
 
         static readonly Regex UniformPattern = new Regex(
-            @"^\s*uniform\s+(float|vec2|vec3|vec4|mat4|sampler2D)\s+(\w+)\s*(?:=\s*([^;]*))?;", RegexOptions.Multiline);
+            @"^\s*uniform\s+(float|vec3|vec4|mat4|sampler2D)\s+(\w+)\s*(?:=\s*([^;]*))?;", RegexOptions.Multiline);
         static readonly Regex AttributePattern = new Regex(
-            @"^\s*attribute\s+\w+\s+(position|normal|texcoord|color)(\d+)\s*;", RegexOptions.Multiline);
+            @"^\s*attribute\s+\w+\s+(position|normal|texcoord)(\d+)\s*;", RegexOptions.Multiline);
 
         class Parameter
         {
@@ -136,8 +136,8 @@ namespace ZenvoDor.ContentPipeline
             foreach (Parameter parameter in parameters)
             {
                 int rows = parameter.Type == "mat4" ? 4 : parameter.Type == "sampler2D" ? 0 : 1;
-                int columns = parameter.Type == "float" ? 1 : parameter.Type == "vec2" ? 2 :
-                              parameter.Type == "vec3" ? 3 : parameter.Type == "sampler2D" ? 0 : 4;
+                int columns = parameter.Type == "float" ? 1 : parameter.Type == "vec3" ? 3 :
+                              parameter.Type == "sampler2D" ? 0 : 4;
                 EffectParameterClass parameterClass = parameter.Type == "float" ? EffectParameterClass.Scalar :
                                                       parameter.Type == "mat4" ? EffectParameterClass.Matrix :
                                                       parameter.Type == "sampler2D" ? EffectParameterClass.Object :
@@ -234,7 +234,7 @@ namespace ZenvoDor.ContentPipeline
                 }
                 else
                 {
-                    define = register + (type == "float" ? ".x" : type == "vec2" ? ".xy" : type == "vec3" ? ".xyz" : "");
+                    define = register + (type == "float" ? ".x" : type == "vec3" ? ".xyz" : "");
                 }
 
                 stage.BufferParameters.Add(index);
@@ -249,8 +249,7 @@ namespace ZenvoDor.ContentPipeline
                 stage.Attributes.Add(usage + match.Groups[2].Value);
                 stage.Usages.Add(usage == "position" ? VertexElementUsage.Position :
                                  usage == "normal" ? VertexElementUsage.Normal :
-                                 usage == "texcoord" ? VertexElementUsage.TextureCoordinate :
-                                 VertexElementUsage.Color);
+                                 VertexElementUsage.TextureCoordinate);
                 stage.UsageIndices.Add(int.Parse(match.Groups[2].Value));
             }
 
