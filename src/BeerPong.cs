@@ -139,8 +139,8 @@ namespace ZenvoDor
 
         /// <summary>
         /// Ends the turn from the result screen: a hit cup (an index into the target's cups, or
-        /// -1 for a miss) leaves the rack, which is laid again, and the other team's next player
-        /// throws.
+        /// -1 for a miss) leaves the rack, which is laid again. The team that threw moves on to its
+        /// next player, and the other team throws.
         /// </summary>
         public void NextTurn(int cupHit, BeerPongTeam target)
         {
@@ -150,10 +150,10 @@ namespace ZenvoDor
                 trajectory.PosCups(target);
             }
 
+            beerPongTeams[currentTeam].SetNextPlayer();
             int thrower = currentTeam;
             currentTeam = otherTeam;
             otherTeam = thrower;
-            beerPongTeams[currentTeam].SetNextPlayer();
 
             ResetBall();
         }

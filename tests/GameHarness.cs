@@ -67,13 +67,16 @@ namespace ZenvoDor.Tests
 
     /// <summary>
     /// The started game. Frames step the screen manager with the fixed 60 Hz time the game
-    /// runs at; keys are held in the list that MonoGame's keyboard reads.
+    /// runs at; keys are held in the list that MonoGame's keyboard reads, and each frame first
+    /// runs the platform's SDL event loop, where MonoGame finds pads and reads their buttons.
     /// </summary>
     class GameHarness
     {
         public readonly global::ZenvoDor.ZenvoDor Game;
         public readonly ScreenManager Screens;
         readonly List<Keys> keys;
+        readonly object platform;
+        readonly MethodInfo sdlRunLoop;
         TimeSpan total;
         int frame;
 
@@ -82,17 +85,21 @@ namespace ZenvoDor.Tests
             Game = new global::ZenvoDor.ZenvoDor();
             Screens = Game.Components.OfType<ScreenManager>().Single();
             keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            sdlRunLoop = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
             // The first frame makes the device and loads the content.
             Game.RunOneFrame();
         }
 
         /// <summary>
-        /// Back to the game as it starts: trial, the default settings and the start screen.
+        /// Back to the game as it starts: trial, the default settings, the start screen and no
+        /// pad ever seen.
         /// </summary>
         public void Restart()
         {
             Guide.SimulateTrialMode = true;
             keys.Clear();
+            Array.Clear(Field<InputState>(Screens, "input").GamePadWasConnected);
             foreach (GameScreen screen in Screens.GetScreens())
                 Screens.RemoveScreen(screen);
             Screens.SetSettings(new BeerPongSettings());
@@ -107,6 +114,7 @@ namespace ZenvoDor.Tests
             {
                 total += step;
                 GameTime time = new GameTime(total, step);
+                sdlRunLoop.Invoke(platform, null);
                 Screens.Update(time);
                 // Every eighth frame is drawn, as drawing takes longest under software GL.
                 if (++frame % 8 == 0)

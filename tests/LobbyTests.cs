@@ -12,34 +12,85 @@ namespace ZenvoDor.Tests
     /// </summary>
     public class LobbyTests
     {
+        /// <summary>
+        /// Pad 1 opens the lobby from the start screen; trial is off, as Local Game needs.
+        /// </summary>
+        static LocalGameScreen OpenLobby(GameHarness h, VirtualPad pad)
+        {
+            Guide.SimulateTrialMode = false;
+            pad.Press(PadButton.A, PadButton.DPadDown, PadButton.A);
+            LocalGameScreen lobby = Assert.IsType<LocalGameScreen>(h.Top);
+            Assert.Equal(PlayerIndex.One, lobby.ControllingPlayer);
+            return lobby;
+        }
+
+        /// <summary>
+        /// The current thrower's pad starts the power meter and throws short; the name on the
+        /// result screen is returned, after pad 1 continues.
+        /// </summary>
+        static string Throw(GameHarness h, params VirtualPad[] pads)
+        {
+            BeerPong match = (BeerPong)h.Top;
+            PlayerIndex thrower = match.beerPongTeams[match.currentTeam].GetCurrentPlayer().playerNbr;
+            VirtualPad pad = pads[(int)thrower];
+            pad.Press(PadButton.A);
+            pad.Hold(29);
+            pad.Press(PadButton.A);
+            h.Until(() => h.Top is BeerPongScreen);
+            string name = GameHarness.Field<string>(h.Top, "throwerName");
+            pads[0].Press(PadButton.A);
+            return name;
+        }
+
         [Fact]
-        public void TheLobbyFollowsThePadsAndStartsCpuAgainstCpuWithNobodyJoined()
+        public void ThreePadsChooseTeamsAndEachTeamThrowsFromItsFirstPlayer()
         {
             GameThread.Run(h =>
             {
-                Guide.SimulateTrialMode = false;
-                h.Press(Keys.Enter, Keys.Down, Keys.Enter);
-                LocalGameScreen lobby = Assert.IsType<LocalGameScreen>(h.Top);
-                Assert.Equal(PlayerIndex.One, lobby.ControllingPlayer);
+                using (VirtualPad pad1 = new VirtualPad(h))
+                using (VirtualPad pad2 = new VirtualPad(h))
+                using (VirtualPad pad3 = new VirtualPad(h))
+                {
+                    LocalGameScreen lobby = OpenLobby(h, pad1);
+                    pad1.Press(PadButton.DPadLeft, PadButton.A);
+                    pad2.Press(PadButton.A, PadButton.DPadRight, PadButton.A);
+                    pad3.Press(PadButton.A, PadButton.DPadRight, PadButton.A);
+                    PlayerInput[] seats = GameHarness.Field<PlayerInput[]>(lobby, "players");
+                    Assert.Equal(new[] { 1, 2, 2, 0 }, seats.Select(seat => seat.getPlayerTeam()));
+                    Assert.False(seats[3].isPlayerConnected());
 
-                // No pad is connected here, so every seat shows NOT CONNECTED, the joined
-                // controlling seat included.
-                PlayerInput[] seats = GameHarness.Field<PlayerInput[]>(lobby, "players");
-                Assert.All(seats, seat => Assert.False(seat.isPlayerConnected() || seat.hasPlayerJoined()));
+                    pad1.Press(PadButton.A);
+                    h.Until(() => h.Top is BeerPong, 900);
+                    BeerPong match = (BeerPong)h.Top;
+                    Assert.Equal("Player 1", match.beerPongTeams[0].GetPlayerStrings());
+                    Assert.Equal("Player 2,3", match.beerPongTeams[1].GetPlayerStrings());
 
-                h.Press(Keys.Escape);
-                h.Until(() => h.Top is MainMenuScreen);
+                    string[] throwers = new string[4];
+                    for (int i = 0; i < throwers.Length; i++)
+                        throwers[i] = Throw(h, pad1, pad2, pad3);
+                    Assert.Equal(new[] { "Player 1", "Player 2", "Player 1", "Player 3" }, throwers);
+                }
+            });
+        }
 
-                h.Press(Keys.Enter, Keys.Down, Keys.Down, Keys.A);
-                Assert.IsType<LoadingScreen>(h.Top);
-                h.Until(() => h.Top is BeerPong, 900);
-                BeerPong match = (BeerPong)h.Top;
-                Assert.All(match.beerPongTeams, team =>
-                    Assert.Equal(BeerPongPlayerType.CPU, team.GetCurrentPlayer().playerType));
+        [Fact]
+        public void OnePadOnTeamTwoPlaysTheCpuWhichThrowsFirstByItself()
+        {
+            GameThread.Run(h =>
+            {
+                using (VirtualPad pad1 = new VirtualPad(h))
+                {
+                    OpenLobby(h, pad1);
+                    pad1.Press(PadButton.DPadRight, PadButton.A, PadButton.A);
+                    h.Until(() => h.Top is BeerPong, 900);
+                    BeerPong match = (BeerPong)h.Top;
+                    Assert.Equal("CPU", match.beerPongTeams[0].GetPlayerStrings());
+                    Assert.Equal("Player 1", match.beerPongTeams[1].GetPlayerStrings());
 
-                // The CPU of team 1 throws by itself.
-                h.Until(() => h.Top is BeerPongScreen || h.Top is BeerPongGameOverScreen);
-                Assert.Equal(1, match.beerPongTeams[0].nbrOfThrows);
+                    h.Until(() => h.Top is BeerPongScreen || h.Top is BeerPongGameOverScreen);
+                    Assert.Equal(1, match.beerPongTeams[0].nbrOfThrows);
+                    Assert.Equal("CPU", GameHarness.Field<string>(h.Top, "throwerName"));
+                }
             });
         }
 
