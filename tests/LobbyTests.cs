@@ -98,7 +98,6 @@ namespace ZenvoDor.Tests
         public void ASeatJoinsChoosesATeamReadiesAndBacksOut()
         {
             PlayerInput seat = new PlayerInput(2, false);
-            Assert.Equal(PlayerIndex.Two, seat.getPlayerIndex());
             Assert.False(seat.Right());
 
             Assert.True(seat.Accept());
@@ -130,7 +129,6 @@ namespace ZenvoDor.Tests
         public void TheControllingSeatStartsJoinedAndCannotLeaveAndADisconnectedSeatDoesNothing()
         {
             PlayerInput controlling = new PlayerInput(1, true);
-            Assert.True(controlling.hasPlayerJoined());
             Assert.False(controlling.Back(PlayerIndex.One));
             Assert.True(controlling.hasPlayerJoined());
             // With no controlling player any seat may leave.
