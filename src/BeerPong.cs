@@ -96,9 +96,6 @@ namespace ZenvoDor
 
                 projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45f),
                     ScreenManager.GraphicsDevice.Viewport.AspectRatio, 0.05f, 100f);
-
-                // The load was one long frame; don't let the game try to catch up on it.
-                ScreenManager.Game.ResetElapsedTime();
             }
         }
 
@@ -191,7 +188,7 @@ namespace ZenvoDor
         {
             base.Update(gameTime, otherScreenHasFocus, false);
 
-            // Gradually fade in or out depending on whether we are covered by another screen.
+            // The match darkens by 1/32 a frame while the pause menu covers it, as the replay does.
             if (coveredByOtherScreen)
                 pauseAlpha = Math.Min(pauseAlpha + 1f / 32, 1);
             else
@@ -317,7 +314,7 @@ namespace ZenvoDor
 
             spriteBatch.End();
 
-            // If the game is transitioning on or off, or covered, fade it out to black.
+            // Darkened through the fades, and half way while covered, as ReplayScreen is.
             if (TransitionPosition > 0 || pauseAlpha > 0)
             {
                 float alpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);

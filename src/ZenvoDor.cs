@@ -1,39 +1,28 @@
 #region Using Statements
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using GameStateManagement;
 #endregion
 
 namespace ZenvoDor
 {
     /// <summary>
-    /// The game: a 1280x720 window whose screens the screen manager runs, starting with the
-    /// background and the press-start screen.
+    /// The game: a 1280x720 window run by the screen manager, which starts on the background
+    /// and the press-start screen.
     /// </summary>
     class ZenvoDor : Game
     {
-        #region Fields
-
-        GraphicsDeviceManager graphics;
-        ScreenManager screenManager;
-
-        #endregion
-
         #region Initialization
 
         public ZenvoDor()
         {
             Content.RootDirectory = "Content";
 
-            graphics = new GraphicsDeviceManager(this);
+            GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
 
-            // Create the screen manager component.
-            screenManager = new ScreenManager(this);
+            ScreenManager screenManager = new ScreenManager(this);
             Components.Add(screenManager);
-
-            // Activate the first screens.
             screenManager.AddScreen(new BackgroundScreen(), null);
             screenManager.AddScreen(new StartScreen(), null);
         }
@@ -43,13 +32,12 @@ namespace ZenvoDor
         #region Draw
 
         /// <summary>
-        /// This is called when the game should draw itself.
+        /// Clears to black under the screens, which the screen manager draws.
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
-            graphics.GraphicsDevice.Clear(Color.Black);
+            GraphicsDevice.Clear(Color.Black);
 
-            // The real drawing happens inside the screen manager component.
             base.Draw(gameTime);
         }
 

@@ -7,98 +7,61 @@ using Microsoft.Xna.Framework.Graphics;
 namespace GameStateManagement
 {
     /// <summary>
-    /// A screen is a single layer that has update and draw logic, and which
-    /// can be combined with other layers to build up a complex menu system.
-    /// For instance the main menu, the options menu, the "are you sure you
-    /// want to quit" message box, and the main game itself are all implemented
-    /// as screens.
+    /// One layer of the game on the screen manager's stack: a menu, a popup or the match. It
+    /// fades in when added, fades out when covered by a full screen or when it leaves, and gets
+    /// input only while it is the topmost screen showing.
     /// </summary>
     abstract class GameScreen
     {
         #region Properties
 
         /// <summary>
-        /// Normally when one screen is brought up over the top of another,
-        /// the first screen will transition off to make room for the new
-        /// one. This property indicates whether the screen is only a small
-        /// popup, in which case screens underneath it do not need to bother
-        /// transitioning off.
+        /// A popup is drawn over the screens below it, which then stay shown.
         /// </summary>
         public bool IsPopup { get; protected set; }
 
-        /// <summary>
-        /// Indicates how long the screen takes to
-        /// transition on when it is activated.
-        /// </summary>
-        public TimeSpan TransitionOnTime { get; protected set; } = TimeSpan.Zero;
+        public TimeSpan TransitionOnTime { get; protected set; }
+
+        public TimeSpan TransitionOffTime { get; protected set; }
 
         /// <summary>
-        /// Indicates how long the screen takes to
-        /// transition off when it is deactivated.
+        /// 0 when fully shown, 1 when fully faded out.
         /// </summary>
-        public TimeSpan TransitionOffTime { get; protected set; } = TimeSpan.Zero;
+        public float TransitionPosition { get; private set; } = 1;
 
-        /// <summary>
-        /// Gets the current position of the screen transition, ranging
-        /// from zero (fully active, no transition) to one (transitioned
-        /// fully off to nothing).
-        /// </summary>
-        public float TransitionPosition { get; protected set; } = 1;
-
-        /// <summary>
-        /// Gets the current alpha of the screen transition, ranging
-        /// from 1 (fully active, no transition) to 0 (transitioned
-        /// fully off to nothing).
-        /// </summary>
         public float TransitionAlpha
         {
-            get { return 1f - TransitionPosition; }
+            get { return 1 - TransitionPosition; }
         }
 
-        /// <summary>
-        /// Gets the current screen transition state.
-        /// </summary>
-        public ScreenState ScreenState { get; protected set; } = ScreenState.TransitionOn;
+        public ScreenState ScreenState { get; private set; } = ScreenState.TransitionOn;
 
         /// <summary>
-        /// There are two possible reasons why a screen might be transitioning
-        /// off. It could be temporarily going away to make room for another
-        /// screen that is on top of it, or it could be going away for good.
-        /// This property indicates whether the screen is exiting for real:
-        /// if set, the screen will automatically remove itself as soon as the
-        /// transition finishes.
+        /// Set once the screen is leaving for good: it is removed when its fade-out ends.
         /// </summary>
-        public bool IsExiting { get; protected internal set; }
+        public bool IsExiting { get; private set; }
 
         /// <summary>
-        /// Checks whether this screen is active and can respond to user input.
+        /// Shown or showing, and no screen above it has taken the input.
         /// </summary>
         public bool IsActive
         {
             get
             {
-                return !otherScreenHasFocus &&
-                       (ScreenState == ScreenState.TransitionOn ||
-                        ScreenState == ScreenState.Active);
+                return hasFocus &&
+                       (ScreenState == ScreenState.TransitionOn || ScreenState == ScreenState.Active);
             }
         }
 
-        bool otherScreenHasFocus;
+        bool hasFocus;
 
-        /// <summary>
-        /// Gets the manager that this screen belongs to.
-        /// </summary>
         public ScreenManager ScreenManager { get; internal set; }
 
         /// <summary>
-        /// Gets the index of the player who is currently controlling this screen,
-        /// or null if it is accepting input from any player.
+        /// The player whose pad drives this screen, or null when any player's may.
         /// </summary>
         public PlayerIndex? ControllingPlayer { get; internal set; }
 
-        /// <summary>
-        /// Gets the graphics device of the screen manager.
-        /// </summary>
         public GraphicsDevice GraphicsDevice
         {
             get { return ScreenManager.GraphicsDevice; }
@@ -109,17 +72,17 @@ namespace GameStateManagement
         #region Initialization
 
         /// <summary>
-        /// Activates the screen. Called when the screen is added to the screen manager.
+        /// Loads the screen's content; the screen manager calls it as the screen is added.
         /// </summary>
         public virtual void Activate(bool instancePreserved) { }
 
         /// <summary>
-        /// Deactivates the screen.
+        /// Nothing calls this yet; ReplayScreen overrides it.
         /// </summary>
         public virtual void Deactivate() { }
 
         /// <summary>
-        /// Unload content for the screen. Called when the screen is removed from the screen manager.
+        /// Frees the screen's content; the screen manager calls it as the screen is removed.
         /// </summary>
         public virtual void Unload() { }
 
@@ -128,83 +91,37 @@ namespace GameStateManagement
         #region Update and Draw
 
         /// <summary>
-        /// Allows the screen to run logic, such as updating the transition position.
-        /// Unlike HandleInput, this method is called regardless of whether the screen
-        /// is active, hidden, or in the middle of a transition.
+        /// Runs every frame, whether or not the screen has the input, and moves the fade on.
         /// </summary>
         public virtual void Update(GameTime gameTime, bool otherScreenHasFocus,
                                                       bool coveredByOtherScreen)
         {
-            this.otherScreenHasFocus = otherScreenHasFocus;
+            hasFocus = !otherScreenHasFocus;
 
-            if (IsExiting)
-            {
-                // If the screen is going away to die, it should transition off.
+            bool fadingOut = IsExiting || coveredByOtherScreen;
+            TimeSpan fadeTime = fadingOut ? TransitionOffTime : TransitionOnTime;
+            float step = 1;
+
+            if (fadeTime > TimeSpan.Zero)
+                step = (float)(gameTime.ElapsedGameTime.TotalSeconds / fadeTime.TotalSeconds);
+
+            TransitionPosition = MathHelper.Clamp(TransitionPosition + (fadingOut ? step : -step), 0, 1);
+
+            if (!fadingOut)
+                ScreenState = TransitionPosition > 0 ? ScreenState.TransitionOn : ScreenState.Active;
+            else if (TransitionPosition < 1)
                 ScreenState = ScreenState.TransitionOff;
-
-                if (!UpdateTransition(gameTime, TransitionOffTime, 1))
-                {
-                    // When the transition finishes, remove the screen.
-                    ScreenManager.RemoveScreen(this);
-                }
-            }
-            else if (coveredByOtherScreen)
-            {
-                // If the screen is covered by another, it should transition off.
-                if (UpdateTransition(gameTime, TransitionOffTime, 1))
-                    ScreenState = ScreenState.TransitionOff;
-                else
-                    ScreenState = ScreenState.Hidden;
-            }
+            else if (IsExiting)
+                ScreenManager.RemoveScreen(this);
             else
-            {
-                // Otherwise the screen should transition on and become active.
-                if (UpdateTransition(gameTime, TransitionOnTime, -1))
-                    ScreenState = ScreenState.TransitionOn;
-                else
-                    ScreenState = ScreenState.Active;
-            }
+                ScreenState = ScreenState.Hidden;
         }
 
         /// <summary>
-        /// Helper for updating the screen transition position.
-        /// </summary>
-        bool UpdateTransition(GameTime gameTime, TimeSpan time, int direction)
-        {
-            // How much should we move by?
-            float transitionDelta;
-
-            if (time == TimeSpan.Zero)
-                transitionDelta = 1;
-            else
-                transitionDelta = (float)(gameTime.ElapsedGameTime.TotalMilliseconds /
-                                          time.TotalMilliseconds);
-
-            // Update the transition position.
-            TransitionPosition += transitionDelta * direction;
-
-            // Did we reach the end of the transition?
-            if (((direction < 0) && (TransitionPosition <= 0)) ||
-                ((direction > 0) && (TransitionPosition >= 1)))
-            {
-                TransitionPosition = MathHelper.Clamp(TransitionPosition, 0, 1);
-                return false;
-            }
-
-            // Otherwise we are still busy transitioning.
-            return true;
-        }
-
-        /// <summary>
-        /// Allows the screen to handle user input. Unlike Update, this method
-        /// is only called when the screen is active, and not when some other
-        /// screen has taken the focus.
+        /// Runs only on the topmost screen that is showing.
         /// </summary>
         public virtual void HandleInput(GameTime gameTime, InputState input) { }
 
-        /// <summary>
-        /// This is called when the screen should draw itself.
-        /// </summary>
         public virtual void Draw(GameTime gameTime) { }
 
         #endregion
@@ -212,22 +129,14 @@ namespace GameStateManagement
         #region Public Methods
 
         /// <summary>
-        /// Tells the screen to go away. Unlike ScreenManager.RemoveScreen, which
-        /// instantly kills the screen, this method respects the transition timings
-        /// and will give the screen a chance to gradually transition off.
+        /// Leaves the stack: after the fade-out, or at once when there is none.
         /// </summary>
         public void ExitScreen()
         {
             if (TransitionOffTime == TimeSpan.Zero)
-            {
-                // If the screen has a zero transition time, remove it immediately.
                 ScreenManager.RemoveScreen(this);
-            }
             else
-            {
-                // Otherwise flag that it should transition off and then exit.
                 IsExiting = true;
-            }
         }
 
         #endregion
@@ -235,51 +144,34 @@ namespace GameStateManagement
         #region Outlined Text
 
         /// <summary>
-        /// Draws the backing pass of an outlined string: the text in black, offset by one
-        /// pixel in the eight directions around the position. The caller draws the text
-        /// itself over it next.
+        /// Draws the rim of outlined text, one pixel wide, in black faded with the screen.
         /// </summary>
         protected void DrawString(SpriteBatch spriteBatch, SpriteFont font, string text,
                                   Vector2 position, Vector2 origin, float scale)
         {
-            DrawString(1, spriteBatch, font, text, position, origin, scale, Color.Black * TransitionAlpha, 0);
+            DrawString(1, spriteBatch, font, text, position, origin, scale);
         }
 
         /// <summary>
-        /// Draws the backing pass in black, border pixels out from the position.
+        /// Draws the rim of outlined text: the text in the rim colour (black faded with the
+        /// screen unless given), shifted border pixels to each of its eight sides. The caller
+        /// then draws the text itself on top with the same origin, scale and rotation.
         /// </summary>
         protected void DrawString(int border, SpriteBatch spriteBatch, SpriteFont font, string text,
-                                  Vector2 position, Vector2 origin, float scale)
+                                  Vector2 position, Vector2 origin, float scale,
+                                  Color? color = null, float rotation = 0)
         {
-            DrawString(border, spriteBatch, font, text, position, origin, scale, Color.Black * TransitionAlpha, 0);
-        }
+            Color rim = color ?? Color.Black * TransitionAlpha;
 
-        /// <summary>
-        /// Draws the backing pass in the given colour, border pixels out from the position.
-        /// </summary>
-        protected void DrawString(int border, SpriteBatch spriteBatch, SpriteFont font, string text,
-                                  Vector2 position, Vector2 origin, float scale, Color color)
-        {
-            DrawString(border, spriteBatch, font, text, position, origin, scale, color, 0);
-        }
-
-        /// <summary>
-        /// Draws the backing pass in the given colour and rotation, border pixels out from
-        /// the position, so the text drawn next with the same origin, scale and rotation
-        /// stands outlined.
-        /// </summary>
-        protected void DrawString(int border, SpriteBatch spriteBatch, SpriteFont font, string text,
-                                  Vector2 position, Vector2 origin, float scale, Color color, float rotation)
-        {
-            for (int x = -border; x <= border; x += border)
+            for (int x = -1; x <= 1; x++)
             {
-                for (int y = -border; y <= border; y += border)
+                for (int y = -1; y <= 1; y++)
                 {
-                    if (x == 0 && y == 0)
-                        continue;
-
-                    spriteBatch.DrawString(font, text, position + new Vector2(x, y), color,
-                                           rotation, origin, scale, SpriteEffects.None, 0);
+                    if (x != 0 || y != 0)
+                    {
+                        spriteBatch.DrawString(font, text, position + border * new Vector2(x, y), rim,
+                                               rotation, origin, scale, SpriteEffects.None, 0);
+                    }
                 }
             }
         }

@@ -6,79 +6,73 @@ using Microsoft.Xna.Framework.Input;
 namespace GameStateManagement
 {
     /// <summary>
-    /// Defines an action that is designated by some set of buttons and/or keys.
-    /// 
-    /// The way actions work is that you define a set of buttons and keys that trigger the action. You can
-    /// then evaluate the action against an InputState which will test to see if any of the buttons or keys
-    /// are pressed by a player. You can also set a flag that indicates if the action only occurs once when
-    /// the buttons/keys are first pressed or whether the action should occur each frame.
+    /// A command, such as "menu up" or "throw", bound to pad buttons and keys.
     /// </summary>
     class InputAction
     {
-        private readonly Buttons[] buttons;
-        private readonly Keys[] keys;
-        private readonly bool newPressOnly;
+        #region Fields
 
-        // These delegate types map to the methods on InputState. We use these to simplify the evalute method
-        // by allowing us to map the appropriate delegates and invoke them, rather than having two separate code paths.
-        private delegate bool ButtonPress(Buttons button, PlayerIndex? controllingPlayer, out PlayerIndex player);
-        private delegate bool KeyPress(Keys key, PlayerIndex? controllingPlayer, out PlayerIndex player);
-
+        readonly Buttons[] buttons;
+        readonly Keys[] keys;
         /// <summary>
-        /// Initializes a new InputAction.
+        /// True: the action fires on the frame a button or key goes down. False: on every frame
+        /// that one is held.
         /// </summary>
-        /// <param name="buttons">An array of buttons that can trigger the action.</param>
-        /// <param name="keys">An array of keys that can trigger the action.</param>
-        /// <param name="newPressOnly">Whether the action only occurs on the first press of one of the buttons/keys, 
-        /// false if it occurs each frame one of the buttons/keys is down.</param>
+        readonly bool newPressOnly;
+
+        #endregion
+
+        #region Initialization
+
         public InputAction(Buttons[] buttons, Keys[] keys, bool newPressOnly)
         {
-            // Store the buttons and keys. If the arrays are null, we create a 0 length array so we don't
-            // have to do null checks in the Evaluate method
-            this.buttons = buttons != null ? buttons.Clone() as Buttons[] : new Buttons[0];
-            this.keys = keys != null ? keys.Clone() as Keys[] : new Keys[0];
-
+            this.buttons = buttons;
+            this.keys = keys;
             this.newPressOnly = newPressOnly;
         }
 
+        #endregion
+
+        #region Public Methods
+
         /// <summary>
-        /// Evaluates the action against a given InputState.
+        /// Whether the controlling player, or with null any player, fired the action this frame;
+        /// player tells which one did. Players are tried from One up, so the keyboard, which
+        /// acts for all of them, answers as player One.
         /// </summary>
-        /// <param name="state">The InputState to test for the action.</param>
-        /// <param name="controllingPlayer">The player to test, or null to allow any player.</param>
-        /// <param name="player">If controllingPlayer is null, this is the player that performed the action.</param>
-        /// <returns>True if the action occurred, false otherwise.</returns>
         public bool Evaluate(InputState state, PlayerIndex? controllingPlayer, out PlayerIndex player)
         {
-            // Figure out which delegate methods to map from the state which takes care of our "newPressOnly" logic
-            ButtonPress buttonTest;
-            KeyPress keyTest;
-            if (newPressOnly)
+            for (player = PlayerIndex.One; player <= PlayerIndex.Four; player++)
             {
-                buttonTest = state.IsNewButtonPress;
-                keyTest = state.IsNewKeyPress;
-            }
-            else
-            {
-                buttonTest = state.IsButtonPressed;
-                keyTest = state.IsKeyPressed;
+                if (controllingPlayer.HasValue && controllingPlayer.Value != player)
+                    continue;
+
+                int i = (int)player;
+
+                foreach (Buttons button in buttons)
+                {
+                    if (Fired(state.CurrentGamePadStates[i].IsButtonDown(button),
+                              state.LastGamePadStates[i].IsButtonDown(button)))
+                        return true;
+                }
+
+                foreach (Keys key in keys)
+                {
+                    if (Fired(state.CurrentKeyboardStates[i].IsKeyDown(key),
+                              state.LastKeyboardStates[i].IsKeyDown(key)))
+                        return true;
+                }
             }
 
-            // Now we simply need to invoke the appropriate methods for each button and key in our collections
-            foreach (Buttons button in buttons)
-            {
-                if (buttonTest(button, controllingPlayer, out player))
-                    return true;
-            }
-            foreach (Keys key in keys)
-            {
-                if (keyTest(key, controllingPlayer, out player))
-                    return true;
-            }
-
-            // If we got here, the action is not matched
             player = PlayerIndex.One;
             return false;
+        }
+
+        #endregion
+
+        bool Fired(bool down, bool wasDown)
+        {
+            return down && !(newPressOnly && wasDown);
         }
     }
 }

@@ -6,156 +6,46 @@ using Microsoft.Xna.Framework.Input;
 namespace GameStateManagement
 {
     /// <summary>
-    /// Helper for reading input from keyboard and gamepad. This class tracks both
-    /// the current and previous state of the input devices, and implements query
-    /// methods for high level input actions such as "move up through the menu"
-    /// or "pause the game". The keyboard acts for every player.
+    /// The keyboard and the four pads, this frame and the frame before, indexed by player. The
+    /// one keyboard acts for every player, so each player's keyboard entry is the same.
     /// </summary>
     class InputState
     {
         #region Fields
 
-        public const int MaxInputs = 4;
+        public readonly KeyboardState[] CurrentKeyboardStates = new KeyboardState[4];
+        public readonly GamePadState[] CurrentGamePadStates = new GamePadState[4];
 
-        public readonly KeyboardState[] CurrentKeyboardStates;
-        public readonly GamePadState[] CurrentGamePadStates;
-
-        public readonly KeyboardState[] LastKeyboardStates;
-        public readonly GamePadState[] LastGamePadStates;
-
-        public readonly bool[] GamePadWasConnected;
-
-        #endregion
-
-        #region Initialization
+        public readonly KeyboardState[] LastKeyboardStates = new KeyboardState[4];
+        public readonly GamePadState[] LastGamePadStates = new GamePadState[4];
 
         /// <summary>
-        /// Constructs a new input state.
+        /// Whether each pad has ever been connected, so that a pad pulled out can be told from
+        /// one that never was.
         /// </summary>
-        public InputState()
-        {
-            CurrentKeyboardStates = new KeyboardState[MaxInputs];
-            CurrentGamePadStates = new GamePadState[MaxInputs];
-
-            LastKeyboardStates = new KeyboardState[MaxInputs];
-            LastGamePadStates = new GamePadState[MaxInputs];
-
-            GamePadWasConnected = new bool[MaxInputs];
-        }
+        public readonly bool[] GamePadWasConnected = new bool[4];
 
         #endregion
 
         #region Public Methods
 
         /// <summary>
-        /// Reads the latest state of the keyboard and gamepads.
+        /// Reads the devices; the screen manager calls it once a frame.
         /// </summary>
         public void Update()
         {
-            KeyboardState keyboardState = Keyboard.GetState();
+            KeyboardState keyboard = Keyboard.GetState();
 
-            for (int i = 0; i < MaxInputs; i++)
+            for (int i = 0; i < 4; i++)
             {
                 LastKeyboardStates[i] = CurrentKeyboardStates[i];
                 LastGamePadStates[i] = CurrentGamePadStates[i];
 
-                CurrentKeyboardStates[i] = keyboardState;
+                CurrentKeyboardStates[i] = keyboard;
                 CurrentGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
 
-                // Keep track of whether a gamepad has ever been
-                // connected, so we can detect if it is unplugged.
-                if (CurrentGamePadStates[i].IsConnected)
-                {
-                    GamePadWasConnected[i] = true;
-                }
+                GamePadWasConnected[i] |= CurrentGamePadStates[i].IsConnected;
             }
-        }
-
-        /// <summary>
-        /// Helper for checking if a key is pressed during this update. The
-        /// controllingPlayer parameter specifies which player to read input for.
-        /// If this is null, it will accept input from any player. When a keypress
-        /// is detected, the output playerIndex reports which player pressed it.
-        /// </summary>
-        public bool IsKeyPressed(Keys key, PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
-        {
-            if (controllingPlayer.HasValue)
-            {
-                // Read input from the specified player.
-                playerIndex = controllingPlayer.Value;
-
-                int i = (int)playerIndex;
-
-                return CurrentKeyboardStates[i].IsKeyDown(key);
-            }
-
-            // Accept input from any player.
-            return IsKeyPressed(key, PlayerIndex.One, out playerIndex) ||
-                   IsKeyPressed(key, PlayerIndex.Two, out playerIndex) ||
-                   IsKeyPressed(key, PlayerIndex.Three, out playerIndex) ||
-                   IsKeyPressed(key, PlayerIndex.Four, out playerIndex);
-        }
-
-        /// <summary>
-        /// Helper for checking if a button is pressed during this update.
-        /// </summary>
-        public bool IsButtonPressed(Buttons button, PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
-        {
-            if (controllingPlayer.HasValue)
-            {
-                playerIndex = controllingPlayer.Value;
-
-                int i = (int)playerIndex;
-
-                return CurrentGamePadStates[i].IsButtonDown(button);
-            }
-
-            return IsButtonPressed(button, PlayerIndex.One, out playerIndex) ||
-                   IsButtonPressed(button, PlayerIndex.Two, out playerIndex) ||
-                   IsButtonPressed(button, PlayerIndex.Three, out playerIndex) ||
-                   IsButtonPressed(button, PlayerIndex.Four, out playerIndex);
-        }
-
-        /// <summary>
-        /// Helper for checking if a key was newly pressed during this update.
-        /// </summary>
-        public bool IsNewKeyPress(Keys key, PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
-        {
-            if (controllingPlayer.HasValue)
-            {
-                playerIndex = controllingPlayer.Value;
-
-                int i = (int)playerIndex;
-
-                return (CurrentKeyboardStates[i].IsKeyDown(key) &&
-                        LastKeyboardStates[i].IsKeyUp(key));
-            }
-
-            return IsNewKeyPress(key, PlayerIndex.One, out playerIndex) ||
-                   IsNewKeyPress(key, PlayerIndex.Two, out playerIndex) ||
-                   IsNewKeyPress(key, PlayerIndex.Three, out playerIndex) ||
-                   IsNewKeyPress(key, PlayerIndex.Four, out playerIndex);
-        }
-
-        /// <summary>
-        /// Helper for checking if a button was newly pressed during this update.
-        /// </summary>
-        public bool IsNewButtonPress(Buttons button, PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
-        {
-            if (controllingPlayer.HasValue)
-            {
-                playerIndex = controllingPlayer.Value;
-
-                int i = (int)playerIndex;
-
-                return (CurrentGamePadStates[i].IsButtonDown(button) &&
-                        LastGamePadStates[i].IsButtonUp(button));
-            }
-
-            return IsNewButtonPress(button, PlayerIndex.One, out playerIndex) ||
-                   IsNewButtonPress(button, PlayerIndex.Two, out playerIndex) ||
-                   IsNewButtonPress(button, PlayerIndex.Three, out playerIndex) ||
-                   IsNewButtonPress(button, PlayerIndex.Four, out playerIndex);
         }
 
         #endregion

@@ -10,30 +10,34 @@ using ZenvoDor;
 namespace GameStateManagement
 {
     /// <summary>
-    /// Base class for screens that contain a menu of options. The user can
-    /// move up and down to select an entry, or cancel to back out of the screen.
+    /// A titled list of entries, one selected at a time. Up and down move the selection round
+    /// the list, select raises the entry's Selected event and cancel backs out.
     /// </summary>
     abstract class MenuScreen : GameScreen
     {
         #region Fields
 
-        List<MenuEntry> menuEntries = new List<MenuEntry>();
-        int selectedEntry = 0;
-        string menuTitle;
+        /// <summary>
+        /// The select and cancel bindings, which MessageBoxScreen answers to as well.
+        /// </summary>
+        internal static readonly InputAction SelectAction = new InputAction(
+            new Buttons[] { Buttons.A, Buttons.Start }, new Keys[] { Keys.Enter, Keys.Space }, true);
+        internal static readonly InputAction CancelAction = new InputAction(
+            new Buttons[] { Buttons.B, Buttons.Back }, new Keys[] { Keys.Back, Keys.Escape }, true);
 
-        InputAction menuUp;
-        InputAction menuDown;
-        InputAction menuSelect;
-        InputAction menuCancel;
+        static readonly InputAction UpAction = new InputAction(
+            new Buttons[] { Buttons.DPadUp, Buttons.LeftThumbstickUp }, new Keys[] { Keys.Up }, true);
+        static readonly InputAction DownAction = new InputAction(
+            new Buttons[] { Buttons.DPadDown, Buttons.LeftThumbstickDown }, new Keys[] { Keys.Down }, true);
+
+        List<MenuEntry> menuEntries = new List<MenuEntry>();
+        int selectedEntry;
+        string menuTitle;
 
         #endregion
 
         #region Properties
 
-        /// <summary>
-        /// Gets the list of menu entries, so derived classes can add
-        /// or change the menu contents.
-        /// </summary>
         protected IList<MenuEntry> MenuEntries
         {
             get { return menuEntries; }
@@ -43,89 +47,36 @@ namespace GameStateManagement
 
         #region Initialization
 
-        /// <summary>
-        /// Constructor.
-        /// </summary>
         public MenuScreen(string menuTitle)
         {
             this.menuTitle = menuTitle;
 
             TransitionOnTime = TimeSpan.FromSeconds(0.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
-
-            menuUp = new InputAction(
-                new Buttons[] { Buttons.DPadUp, Buttons.LeftThumbstickUp },
-                new Keys[] { Keys.Up },
-                true);
-            menuDown = new InputAction(
-                new Buttons[] { Buttons.DPadDown, Buttons.LeftThumbstickDown },
-                new Keys[] { Keys.Down },
-                true);
-            menuSelect = new InputAction(
-                new Buttons[] { Buttons.A, Buttons.Start },
-                new Keys[] { Keys.Enter, Keys.Space },
-                true);
-            menuCancel = new InputAction(
-                new Buttons[] { Buttons.B, Buttons.Back },
-                new Keys[] { Keys.Back, Keys.Escape },
-                true);
         }
 
         #endregion
 
         #region Handle Input
 
-        /// <summary>
-        /// Responds to user input, changing the selected entry and accepting
-        /// or cancelling the menu.
-        /// </summary>
         public override void HandleInput(GameTime gameTime, InputState input)
         {
-            // For input tests we pass in our ControllingPlayer, which may
-            // either be null (to accept input from any player) or a specific index.
-            // If we pass a null controlling player, the InputState helper returns to
-            // us which player actually provided the input. We pass that through to
-            // OnSelectEntry and OnCancel, so they can tell which player triggered them.
             PlayerIndex playerIndex;
 
-            // Move to the previous menu entry?
-            if (menuUp.Evaluate(input, ControllingPlayer, out playerIndex))
-            {
-                selectedEntry--;
+            if (UpAction.Evaluate(input, ControllingPlayer, out playerIndex))
+                selectedEntry = (selectedEntry + menuEntries.Count - 1) % menuEntries.Count;
 
-                if (selectedEntry < 0)
-                    selectedEntry = menuEntries.Count - 1;
-            }
+            if (DownAction.Evaluate(input, ControllingPlayer, out playerIndex))
+                selectedEntry = (selectedEntry + 1) % menuEntries.Count;
 
-            // Move to the next menu entry?
-            if (menuDown.Evaluate(input, ControllingPlayer, out playerIndex))
-            {
-                selectedEntry++;
-
-                if (selectedEntry >= menuEntries.Count)
-                    selectedEntry = 0;
-            }
-
-            if (menuSelect.Evaluate(input, ControllingPlayer, out playerIndex))
-            {
-                OnSelectEntry(selectedEntry, playerIndex);
-            }
-            else if (menuCancel.Evaluate(input, ControllingPlayer, out playerIndex))
-            {
+            if (SelectAction.Evaluate(input, ControllingPlayer, out playerIndex))
+                menuEntries[selectedEntry].Select(playerIndex);
+            else if (CancelAction.Evaluate(input, ControllingPlayer, out playerIndex))
                 OnCancel(playerIndex);
-            }
         }
 
         /// <summary>
-        /// Handler for when the user has chosen a menu entry.
-        /// </summary>
-        protected virtual void OnSelectEntry(int entryIndex, PlayerIndex playerIndex)
-        {
-            menuEntries[entryIndex].OnSelectEntry(playerIndex);
-        }
-
-        /// <summary>
-        /// Handler for when the user has cancelled the menu.
+        /// Backs out of the menu.
         /// </summary>
         protected virtual void OnCancel(PlayerIndex playerIndex)
         {
@@ -133,7 +84,7 @@ namespace GameStateManagement
         }
 
         /// <summary>
-        /// Helper overload makes it easy to use OnCancel as a MenuEntry event handler.
+        /// OnCancel in the form of a Selected handler, for a "back" entry.
         /// </summary>
         protected void OnCancel(object sender, PlayerIndexEventArgs e)
         {
@@ -144,100 +95,45 @@ namespace GameStateManagement
 
         #region Update and Draw
 
-        /// <summary>
-        /// Allows the screen the chance to position the menu entries. By default
-        /// all menu entries are lined up in a vertical list, centered on the screen.
-        /// </summary>
-        protected virtual void UpdateMenuEntryLocations()
-        {
-            // Make the menu slide into place during transitions, using a
-            // power curve to make things look more interesting (this makes
-            // the movement slow down as it nears the end).
-            float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
-            Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            float scale = viewport.Width / 1280f;
-
-            // start at Y = 35% of the height; each X value is generated per entry
-            Vector2 position = new Vector2(0f, 0.35f * viewport.Height);
-
-            // update each menu entry's location in turn
-            for (int i = 0; i < menuEntries.Count; i++)
-            {
-                MenuEntry menuEntry = menuEntries[i];
-
-                // each entry is to be centered horizontally
-                position.X = viewport.Width / 2 - scale * menuEntry.GetWidth(this) / 2;
-
-                if (ScreenState == ScreenState.TransitionOn)
-                    position.X -= transitionOffset * 256;
-                else
-                    position.X += transitionOffset * 512;
-
-                // set the entry's position
-                menuEntry.Position = position;
-
-                // move down for the next entry the size of this entry
-                position.Y += scale * menuEntry.GetHeight(this);
-            }
-        }
-
-        /// <summary>
-        /// Updates the menu.
-        /// </summary>
         public override void Update(GameTime gameTime, bool otherScreenHasFocus,
                                                        bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
-            // Update each nested MenuEntry object.
             for (int i = 0; i < menuEntries.Count; i++)
-            {
-                bool isSelected = IsActive && (i == selectedEntry);
-
-                menuEntries[i].Update(this, isSelected, gameTime);
-            }
+                menuEntries[i].Update(IsActive && i == selectedEntry, gameTime);
         }
 
         /// <summary>
-        /// Draws the menu.
+        /// The entries stand centred one under the other from 35% of the height down, with the
+        /// title above them. In a fade the entries slide in from the left and out to the right,
+        /// and the title slides up; squaring the fade slows the slide as it ends.
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            // make sure our entries are in the right place before we draw them
-            UpdateMenuEntryLocations();
-
-            GraphicsDevice graphics = ScreenManager.GraphicsDevice;
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             SpriteFont font = ScreenManager.Font;
+            Viewport viewport = GraphicsDevice.Viewport;
+            float scale = viewport.Width / 1280f;
+            float slide = TransitionPosition * TransitionPosition;
+            float slideX = ScreenState == ScreenState.TransitionOn ? -256 * slide : 512 * slide;
 
             spriteBatch.Begin();
 
-            // Draw each menu entry in turn.
+            Vector2 position = new Vector2(0, 0.35f * viewport.Height);
             for (int i = 0; i < menuEntries.Count; i++)
             {
-                MenuEntry menuEntry = menuEntries[i];
-
-                bool isSelected = IsActive && (i == selectedEntry);
-
-                menuEntry.Draw(this, isSelected, gameTime);
+                position.X = (viewport.Width - scale * font.MeasureString(menuEntries[i].Text).X) / 2 + slideX;
+                menuEntries[i].Draw(this, position, IsActive && i == selectedEntry, gameTime);
+                position.Y += scale * font.LineSpacing;
             }
 
-            // Make the menu slide into place during transitions, using a
-            // power curve to make things look more interesting (this makes
-            // the movement slow down as it nears the end).
-            float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
-            float scale = 1.25f * graphics.Viewport.Width / 1280f;
-
-            // Draw the menu title centered on the screen
-            Vector2 titlePosition = new Vector2(graphics.Viewport.Width / 2, 0.175f * graphics.Viewport.Height);
+            Vector2 titlePosition = new Vector2(viewport.Width / 2, (0.175f - 0.125f * slide) * viewport.Height);
             Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
-            Color titleColor = new Color(192, 192, 192) * TransitionAlpha;
 
-            titlePosition.Y -= transitionOffset * 0.125f * graphics.Viewport.Height;
-
-            DrawString(1, spriteBatch, font, menuTitle, titlePosition, titleOrigin, scale);
-            spriteBatch.DrawString(font, menuTitle, titlePosition, titleColor, 0,
-                                   titleOrigin, scale, SpriteEffects.None, 0);
+            DrawString(1, spriteBatch, font, menuTitle, titlePosition, titleOrigin, 1.25f * scale);
+            spriteBatch.DrawString(font, menuTitle, titlePosition, new Color(192, 192, 192) * TransitionAlpha,
+                                   0, titleOrigin, 1.25f * scale, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }

@@ -1,10 +1,8 @@
 #region Using Statements
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
@@ -14,20 +12,22 @@ using ZenvoDor;
 namespace GameStateManagement
 {
     /// <summary>
-    /// The screen manager is a component which manages one or more GameScreen
-    /// instances. It maintains a stack of screens, calls their Update and Draw
-    /// methods at the appropriate times, and automatically routes input to the
-    /// topmost active screen. It also holds the shared fonts, menu and bounce
-    /// sounds, the settings of the run and the trial and marketplace checks.
+    /// The game component that runs the stack of screens, bottom first, and hands the frame's
+    /// input to the topmost screen showing. The screens share what it holds: the sprite batch,
+    /// the fonts, the sounds, the settings of the run, and the trial and marketplace checks.
     /// </summary>
     class ScreenManager : DrawableGameComponent
     {
         #region Fields
 
         List<GameScreen> screens = new List<GameScreen>();
-        List<GameScreen> tempScreensList = new List<GameScreen>();
-
         InputState input = new InputState();
+        BeerPongSettings settings = new BeerPongSettings();
+
+        /// <summary>
+        /// Screens added before the content is loaded are activated when it is.
+        /// </summary>
+        bool contentLoaded;
 
         SpriteBatch spriteBatch;
         SpriteFont font;
@@ -36,32 +36,19 @@ namespace GameStateManagement
         SpriteFont hugeFont;
         Texture2D blankTexture;
 
-        SoundEffect menuAcceptSound;
-        SoundEffect menuDeclinedSound;
-        SoundEffect tableBounceSound;
-        SoundEffect cupBounceSound;
-        SoundEffect scoreSound;
-
-        BeerPongSettings settings = new BeerPongSettings();
-
-        bool isInitialized;
+        Dictionary<string, SoundEffect> sounds = new Dictionary<string, SoundEffect>();
 
         #endregion
 
         #region Properties
 
-        /// <summary>
-        /// A default SpriteBatch shared by all the screens. This saves
-        /// each screen having to bother creating their own local instance.
-        /// </summary>
         public SpriteBatch SpriteBatch
         {
             get { return spriteBatch; }
         }
 
         /// <summary>
-        /// A default font shared by all the screens. This saves
-        /// each screen having to bother loading their own local copy.
+        /// The menu font.
         /// </summary>
         public SpriteFont Font
         {
@@ -69,7 +56,8 @@ namespace GameStateManagement
         }
 
         /// <summary>
-        /// The font of the button prompts; "\u0080" to "\u0083" are the A, B, X and Y glyphs.
+        /// The font of the button prompts, in which "\u0080" to "\u0083" stand for the A, B, X
+        /// and Y buttons.
         /// </summary>
         public SpriteFont GetButtonFont
         {
@@ -77,7 +65,7 @@ namespace GameStateManagement
         }
 
         /// <summary>
-        /// The font of the backing pass drawn under the button prompts.
+        /// The font of the outline drawn under the button prompts.
         /// </summary>
         public SpriteFont GetButtonBkgndFont
         {
@@ -93,78 +81,37 @@ namespace GameStateManagement
 
         #region Initialization
 
-        /// <summary>
-        /// Constructs a new screen manager component.
-        /// </summary>
         public ScreenManager(Game game)
             : base(game)
         {
         }
 
-        /// <summary>
-        /// Initializes the screen manager component.
-        /// </summary>
-        public override void Initialize()
-        {
-            base.Initialize();
-
-            isInitialized = true;
-        }
-
-        /// <summary>
-        /// Load your graphics content.
-        /// </summary>
         protected override void LoadContent()
         {
-            // Load content belonging to the screen manager.
-            ContentManager content = Game.Content;
-
             spriteBatch = new SpriteBatch(GraphicsDevice);
-            font = content.Load<SpriteFont>("Fonts/MenuFont");
-            buttonFont = content.Load<SpriteFont>("Fonts/ButtonFont");
-            buttonBkgndFont = content.Load<SpriteFont>("Fonts/ButtonBkgndFont");
-            hugeFont = content.Load<SpriteFont>("Fonts/HugeFont");
+            font = Game.Content.Load<SpriteFont>("Fonts/MenuFont");
+            buttonFont = Game.Content.Load<SpriteFont>("Fonts/ButtonFont");
+            buttonBkgndFont = Game.Content.Load<SpriteFont>("Fonts/ButtonBkgndFont");
+            hugeFont = Game.Content.Load<SpriteFont>("Fonts/HugeFont");
 
             blankTexture = new Texture2D(GraphicsDevice, 1, 1);
             blankTexture.SetData(new[] { Color.White });
 
-            menuAcceptSound = LoadSound("MenuAccept");
-            menuDeclinedSound = LoadSound("MenuDeclined");
-            tableBounceSound = LoadSound("TableBounce");
-            cupBounceSound = LoadSound("CupBounce");
-            scoreSound = LoadSound("Score");
+            // The sounds are wav files copied into the content folder as they are.
+            foreach (string name in new[] { "MenuAccept", "MenuDeclined", "TableBounce", "CupBounce", "Score" })
+            {
+                using (Stream stream = TitleContainer.OpenStream(
+                           Path.Combine(Game.Content.RootDirectory, "Sounds", name + ".wav")))
+                {
+                    sounds[name] = SoundEffect.FromStream(stream);
+                }
+            }
 
             SetSettings(settings);
 
-            // Tell each of the screens to load their content.
+            contentLoaded = true;
             foreach (GameScreen screen in screens)
-            {
                 screen.Activate(false);
-            }
-        }
-
-        /// <summary>
-        /// The sounds are wav files copied into the content folder.
-        /// </summary>
-        SoundEffect LoadSound(string name)
-        {
-            using (Stream stream = TitleContainer.OpenStream(
-                       Path.Combine(Game.Content.RootDirectory, "Sounds", name + ".wav")))
-            {
-                return SoundEffect.FromStream(stream);
-            }
-        }
-
-        /// <summary>
-        /// Unload your graphics content.
-        /// </summary>
-        protected override void UnloadContent()
-        {
-            // Tell each of the screens to unload their content.
-            foreach (GameScreen screen in screens)
-            {
-                screen.Unload();
-            }
         }
 
         #endregion
@@ -172,65 +119,48 @@ namespace GameStateManagement
         #region Update and Draw
 
         /// <summary>
-        /// Allows each screen to run logic.
+        /// Updates the screens from the top down. The first one found showing takes the input,
+        /// and every screen under a showing full screen is told that it is covered.
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            // Read the keyboard and gamepad.
             input.Update();
 
-            // Make a copy of the master screen list, to avoid confusion if
-            // the process of updating one screen adds or removes others.
-            tempScreensList.Clear();
+            bool inputTaken = false;
+            bool covered = false;
 
-            foreach (GameScreen screen in screens)
-                tempScreensList.Add(screen);
-
-            bool otherScreenHasFocus = false;
-            bool coveredByOtherScreen = false;
-
-            // Loop as long as there are screens waiting to be updated.
-            while (tempScreensList.Count > 0)
+            // A screen may add or remove screens as it updates, so the walk goes over a copy;
+            // screens added now wait for the next frame.
+            GameScreen[] stack = screens.ToArray();
+            for (int i = stack.Length - 1; i >= 0; i--)
             {
-                // Pop the topmost screen off the waiting list.
-                GameScreen screen = tempScreensList[tempScreensList.Count - 1];
+                GameScreen screen = stack[i];
+                if (!screens.Contains(screen))
+                    continue;
 
-                tempScreensList.RemoveAt(tempScreensList.Count - 1);
+                screen.Update(gameTime, inputTaken, covered);
 
-                // Update the screen.
-                screen.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-
-                if (screen.ScreenState == ScreenState.TransitionOn ||
-                    screen.ScreenState == ScreenState.Active)
+                if (screen.ScreenState == ScreenState.TransitionOn || screen.ScreenState == ScreenState.Active)
                 {
-                    // If this is the first active screen we came across,
-                    // give it a chance to handle input.
-                    if (!otherScreenHasFocus)
-                    {
+                    if (!inputTaken)
                         screen.HandleInput(gameTime, input);
 
-                        otherScreenHasFocus = true;
-                    }
-
-                    // If this is an active non-popup, inform any subsequent
-                    // screens that they are covered by it.
-                    if (!screen.IsPopup)
-                        coveredByOtherScreen = true;
+                    inputTaken = true;
+                    covered |= !screen.IsPopup;
                 }
             }
         }
 
         /// <summary>
-        /// Tells each screen to draw itself.
+        /// Draws every screen that isn't hidden, bottom first, so popups stand over the screens
+        /// under them.
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
             foreach (GameScreen screen in screens)
             {
-                if (screen.ScreenState == ScreenState.Hidden)
-                    continue;
-
-                screen.Draw(gameTime);
+                if (screen.ScreenState != ScreenState.Hidden)
+                    screen.Draw(gameTime);
             }
         }
 
@@ -239,63 +169,41 @@ namespace GameStateManagement
         #region Public Methods
 
         /// <summary>
-        /// Adds a new screen to the screen manager.
+        /// Puts a screen on top of the stack, driven by the given player's pad or, with null, by
+        /// any.
         /// </summary>
         public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
         {
-            screen.ControllingPlayer = controllingPlayer;
             screen.ScreenManager = this;
-            screen.IsExiting = false;
+            screen.ControllingPlayer = controllingPlayer;
 
-            // If we have a graphics device, tell the screen to load content.
-            if (isInitialized)
-            {
+            if (contentLoaded)
                 screen.Activate(false);
-            }
 
             screens.Add(screen);
         }
 
         /// <summary>
-        /// Removes a screen from the screen manager. You should normally
-        /// use GameScreen.ExitScreen instead of calling this directly, so
-        /// the screen can gradually transition off rather than just being
-        /// instantly removed.
+        /// Takes a screen off at once. Screens leave with ExitScreen, which lets them fade out.
         /// </summary>
         public void RemoveScreen(GameScreen screen)
         {
-            // If we have a graphics device, tell the screen to unload content.
-            if (isInitialized)
-            {
-                screen.Unload();
-            }
-
+            screen.Unload();
             screens.Remove(screen);
-            tempScreensList.Remove(screen);
         }
 
-        /// <summary>
-        /// Expose an array holding all the screens. We return a copy rather
-        /// than the real master list, because screens should only ever be added
-        /// or removed using the AddScreen and RemoveScreen methods.
-        /// </summary>
         public GameScreen[] GetScreens()
         {
             return screens.ToArray();
         }
 
         /// <summary>
-        /// Helper draws a translucent black fullscreen sprite, used for fading
-        /// screens in and out, and for darkening the background behind popups.
+        /// Darkens the whole screen by alpha: 0 leaves it, 1 makes it black.
         /// </summary>
         public void FadeBackBufferToBlack(float alpha)
         {
-            Viewport viewport = GraphicsDevice.Viewport;
-
             spriteBatch.Begin();
-            spriteBatch.Draw(blankTexture,
-                             new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             Color.Black * alpha);
+            spriteBatch.Draw(blankTexture, GraphicsDevice.Viewport.Bounds, Color.Black * alpha);
             spriteBatch.End();
         }
 
@@ -305,42 +213,42 @@ namespace GameStateManagement
 
         public void PlayMenuAccept()
         {
-            PlaySound(menuAcceptSound, 1);
+            PlaySound("MenuAccept", 1);
         }
 
         public void PlayMenuDeclined()
         {
-            PlaySound(menuDeclinedSound, 1);
+            PlaySound("MenuDeclined", 1);
         }
 
         /// <summary>
-        /// The faster the ball, the louder the bounce; at Trajectory.maxSpeed it plays at full
-        /// sound volume.
+        /// The bounces are louder the faster the ball; at Trajectory.maxSpeed they are as loud
+        /// as the other sounds.
         /// </summary>
         public void PlayTableBounceSound(float velocity)
         {
-            PlaySound(tableBounceSound, velocity / Trajectory.maxSpeed);
+            PlaySound("TableBounce", velocity / Trajectory.maxSpeed);
         }
 
         public void PlayCupBounceSound(float velocity)
         {
-            PlaySound(cupBounceSound, velocity / Trajectory.maxSpeed);
+            PlaySound("CupBounce", velocity / Trajectory.maxSpeed);
         }
 
         public void PlayScoreSound()
         {
-            PlaySound(scoreSound, 1);
+            PlaySound("Score", 1);
         }
 
         /// <summary>
-        /// Plays at the share of the settings' sound volume; a sound volume of 0 mutes.
+        /// Plays at share times the sound volume of the settings, out of 10; at 0 nothing plays.
         /// </summary>
-        void PlaySound(SoundEffect sound, float share)
+        void PlaySound(string name, float share)
         {
             float volume = MathHelper.Clamp(share, 0, 1) * settings.soundVolume / 10f;
 
             if (volume > 0)
-                sound.Play(volume, 0, 0);
+                sounds[name].Play(volume, 0, 0);
         }
 
         #endregion
@@ -353,7 +261,7 @@ namespace GameStateManagement
         }
 
         /// <summary>
-        /// Keeps the settings for the run and hands the music volume to the media player.
+        /// Keeps the settings for the run and hands their music volume to the media player.
         /// </summary>
         public void SetSettings(BeerPongSettings newSettings)
         {
@@ -367,8 +275,8 @@ namespace GameStateManagement
         }
 
         /// <summary>
-        /// Opens the marketplace for the pad and returns 0, or returns 1 when that pad has no
-        /// signed-in profile to buy with.
+        /// Opens the marketplace for the player and returns 0, or returns 1 when no profile is
+        /// signed in on that pad to buy with.
         /// </summary>
         public int GotoMarketplace(PlayerIndex playerIndex)
         {

@@ -1,7 +1,8 @@
 namespace GameStateManagement
 {
     /// <summary>
-    /// Enum describes the screen transition state.
+    /// How far a screen is shown: fading in, fully shown, fading out, or fully covered and not
+    /// drawn at all.
     /// </summary>
     public enum ScreenState
     {
