@@ -1,8 +1,6 @@
 using System.Linq;
-using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace ZenvoDor.Tests
