@@ -117,7 +117,7 @@ namespace ZenvoDor
                     // Advances only 75% of the way to the contact so the ball stops short of the
                     // surface rather than on or past it.
                     delta += 0.75f * distance * ballVelocity;
-                    ballPos = ballPos + delta;
+                    ballPos = ballPos + 0.75f * distance * ballVelocity;
                     direction.Normalize();
                     // The remaining path, reflected and damped by 0.87, becomes the velocity for
                     // the next pass.
@@ -136,7 +136,9 @@ namespace ZenvoDor
             // unobstructed velocity.
             stepDelta = delta + ballVelocity;
 
-            ballVelocity.Normalize();
+            // A ball at rest has no direction, and its new velocity stays zero.
+            if (ballVelocity != Vector3.Zero)
+                ballVelocity.Normalize();
             // Direction comes from the last pass, but speed restarts from the original length,
             // damped once per collision up to three: two collisions give 0.7569 times, three or
             // more 0.6585 times.

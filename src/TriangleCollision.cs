@@ -86,7 +86,8 @@ namespace ZenvoDor
                 distance = t0;
             }
 
-            testSurfacePoint = basePoint - TrackBuilder.bettyRad * plane.Normal + t1 * velocity;
+            // From behind the plane the sphere touches it with its point along the normal.
+            testSurfacePoint = basePoint + TrackBuilder.bettyRad * plane.Normal + t1 * velocity;
             // t1 is only used when it is earlier than t0. This covers motion toward the plane from
             // either side.
             if (t1 >= 0 && t1 < t0 && PointInTriangle(ref A, ref B, ref C, ref testSurfacePoint))

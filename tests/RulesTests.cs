@@ -64,6 +64,33 @@ namespace ZenvoDor.Tests
                 Assert.True(cup);
                 Assert.False(table);
                 Assert.True(velocity.X > 0);
+
+                // Caught between the table and a cup's base 2 mm higher than the ball fits, the
+                // ball bounces off both in one step, ends between them and heads down again.
+                List<Vector3> above = new List<Vector3> { new Vector3(0.003f, 0.842f, -1f) };
+                collisions.Step(new Vector3(0, 0.8219f, -1f), new Vector3(0, -0.0045f, 0), none, above,
+                                out velocity, out delta, out table, out cup);
+                Assert.True(table && cup);
+                Assert.InRange(0.8219f + delta.Y, 0.82f, 0.822f);
+                Assert.True(velocity.Y < 0);
+
+                // A ball at rest stays put.
+                collisions.Step(new Vector3(0, 0.9f, -1f), Vector3.Zero, none, cups,
+                                out velocity, out delta, out table, out cup);
+                Assert.Equal(Vector3.Zero, velocity);
+                Assert.Equal(Vector3.Zero, delta);
+
+                // A wall's triangle is met as soon from behind as from the front.
+                Vector3 a = Vector3.Zero, b = new Vector3(0.025f, 0, 0), c = new Vector3(0, 0.12f, 0);
+                Plane wall = new Plane(a, b, c);
+                float front, back;
+                Vector3 normal;
+                TriangleCollision.GetTriangleCollision(ref a, ref b, ref c, wall, new Vector3(0.008f, 0.04f, 0.03f),
+                                                       new Vector3(0, 0, -0.02f), out front, out normal);
+                TriangleCollision.GetTriangleCollision(ref a, ref b, ref c, wall, new Vector3(0.008f, 0.04f, -0.03f),
+                                                       new Vector3(0, 0, 0.02f), out back, out normal);
+                Assert.Equal(0.5f, front, 3);
+                Assert.Equal(0.5f, back, 3);
             });
         }
 
