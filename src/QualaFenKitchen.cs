@@ -185,10 +185,8 @@ namespace ZenvoDor
             {
                 foreach (ModelMeshPart part in mesh.MeshParts)
                 {
-                    // The World parameter multiplies in world-then-bone order, but the
-                    // inverse-transpose below uses bone-then-world order. Keep this in mind when
-                    // changing either one.
-                    part.Effect.Parameters["World"].SetValue(world * mesh.ParentBone.Transform);
+                    // Bone then world, the same order as the inverse-transpose below.
+                    part.Effect.Parameters["World"].SetValue(mesh.ParentBone.Transform * world);
                     part.Effect.Parameters["View"].SetValue(view);
                     part.Effect.Parameters["Projection"].SetValue(projection);
                     // Normals are transformed with the inverse-transpose so lighting stays right
