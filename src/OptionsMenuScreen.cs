@@ -60,7 +60,7 @@ namespace ZenvoDor
         /// </summary>
         public OptionsMenuScreen(bool blockCPUskill) : base("Options")
         {
-            CPUSkillBlocked = true;
+            CPUSkillBlocked = blockCPUskill;
             SetupMenu();
         }
 

@@ -203,7 +203,7 @@ namespace ZenvoDor
             spriteBatch.Begin();
             // The 3D models are drawn inside the open sprite batch. Depth testing is turned on
             // here and back off before the 2D overlay so the text is not hidden by scene depth.
-            GraphicsDevice.DepthStencilState = new DepthStencilState() { DepthBufferEnable = true };
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             GraphicsDevice.BlendState = BlendState.Opaque;
 
             Matrix view = replayData.getView();
@@ -212,7 +212,7 @@ namespace ZenvoDor
             kitchen1S.Draw(view, projection, viewVector);
             kitchen1S.DrawReplayCups(replayData.cupsPos, view, projection, viewVector);
             kitchen1S.DrawBall(replayData.getBallPos(), view, projection, viewVector);
-            GraphicsDevice.DepthStencilState = new DepthStencilState() { DepthBufferEnable = false };
+            GraphicsDevice.DepthStencilState = DepthStencilState.None;
             TimeSpan time = TimeSpan.FromMilliseconds((float)replayData.time);
             // Shows only seconds and milliseconds, so the minutes are dropped. For example, 65 250
             // ms is shown as "05:250".
