@@ -49,7 +49,7 @@ namespace ZenvoDor
             VertexHelper.ExtractTrianglesFrom(cup, vertices, indicies, Matrix.Identity);
 
             // Calculate the table plane, 0.8m height.
-            tablePlane = new Plane(Vector3.Up, -0.8f);
+            tablePlane = new Plane(Vector3.Up, -Trajectory.tableHeight);
 
         }
 
@@ -258,7 +258,7 @@ namespace ZenvoDor
             cupNbr = -1;
 
             // Only a ball at most about 0.1 above the table height of 0.8 can count as in a cup.
-            if (ballPos.Y > 0.90000004f)
+            if (ballPos.Y > Trajectory.tableHeight + 0.1f)
             {
                 return inCup;
             }

@@ -70,7 +70,7 @@ namespace ZenvoDor
             Vector2 ballScreen = CalculateOverviewScreenCoord(ballPos);
             // Grows 0.1 percent per unit of height above the table at Y = 0.8 and shrinks below
             // it; at Y = 1.8 the factor is 1.001.
-            float ballScale = scale * ( 1 + 0.001f * ((ballPos.Y-0.8f)));
+            float ballScale = scale * ( 1 + 0.001f * ((ballPos.Y - Trajectory.tableHeight)));
             spriteBatch.Draw(beerpongOverviewBall, ballScreen, null, Color.White, 0, new Vector2(beerpongOverviewBall.Width / 2, beerpongOverviewBall.Height / 2), ballScale, SpriteEffects.None, 0);
         }
 
@@ -88,7 +88,7 @@ namespace ZenvoDor
 
             // Draw ball (bigger or smaller depending on distance to table)
             Vector2 ballScreen = CalculateOverviewScreenCoord(ballPos);
-            float ballScale = scale * (1 + 0.001f * ((ballPos.Y - 0.8f)));
+            float ballScale = scale * (1 + 0.001f * ((ballPos.Y - Trajectory.tableHeight)));
             spriteBatch.Draw(beerpongOverviewBall, ballScreen, null, Color.White, 0, new Vector2(beerpongOverviewBall.Width / 2, beerpongOverviewBall.Height / 2), ballScale, SpriteEffects.None, 0);
 
         }
@@ -107,8 +107,8 @@ namespace ZenvoDor
             // Bottom  O=0.93*H    0.00m
             // Top     O=0.07*H    2.43m
 
-            double ballScreenX = overviewRectangle.X + (overviewRectangle.Width / 2) + (double)cupPos.X * ((double)overviewRectangle.Width / 0.61f);
-            double ballScreenY = overviewRectangle.Y + overviewRectangle.Height + (double)cupPos.Z * ((double)overviewRectangle.Height / 2.43f);
+            double ballScreenX = overviewRectangle.X + (overviewRectangle.Width / 2) + (double)cupPos.X * ((double)overviewRectangle.Width / Trajectory.tableWidth);
+            double ballScreenY = overviewRectangle.Y + overviewRectangle.Height + (double)cupPos.Z * ((double)overviewRectangle.Height / Trajectory.tableDepth);
 
             Vector2 overviewPos = new Vector2((float)ballScreenX, (float)ballScreenY);
 

@@ -46,8 +46,8 @@ namespace ZenvoDor
                          ((float)Math.Tan(alpha) - ((target.Y - startBall.Y) / Math.Abs(target.Z - startBall.Z)));
             float v0 = (float)Math.Sqrt(Math.Abs(sub1 / sub2));
 
-            // 4.5e-3 equals Trajectory.maxSpeed, so power is a fraction of full speed.
-            this.power = v0 / 4.5e-3f;
+            // Power is a fraction of full speed.
+            this.power = v0 / Trajectory.maxSpeed;
 
             float t = (target.Z - startBall.Z) / (float)(v0 * Math.Cos(alpha));
 

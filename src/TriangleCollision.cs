@@ -106,7 +106,7 @@ namespace ZenvoDor
             float angle = Vector3.Dot(plane.Normal, velocity);
             // Only a dot product of exactly zero counts as parallel; any nonzero value divides.
             // Both times become float.MaxValue so callers see no hit.
-            if (angle > -1e-45f && angle < float.Epsilon) // Angle = 0 / velocity parallell to plane
+            if (angle > -float.Epsilon && angle < float.Epsilon) // Angle = 0 / velocity parallell to plane
             {
                 t0 = float.MaxValue;
                 t1 = float.MaxValue;
