@@ -86,7 +86,7 @@ namespace ZenvoDor
                 float blue = (float)(0.1 + 0.6 * Math.Sin(time * 1.3));
                 Color color = new Color(TransitionAlpha * red, TransitionAlpha * green, TransitionAlpha * blue);
                 Viewport vp = device.Viewport;
-                float screenScaling = ((float)vp.Width) / 1280f;
+                float screenScaling = vp.Width / 1280f;
 
                 // Both coordinates come from the viewport width, so the label keeps its place
                 // relative to the width on any aspect ratio.

@@ -520,14 +520,14 @@ namespace ZenvoDor
             // power 0.25 and a 400 px texture, the source starts at y 300 with height 100.
             Rectangle tmp = new Rectangle(
                 0,
-                (int)(((float)1.0 - power) * beerpongMeter.Height),
+                (int)((1.0f - power) * beerpongMeter.Height),
                 beerpongMeter.Width,
                 (int)(power * beerpongMeter.Height));
 
             // Clamped so an overshoot above 1.0 never draws above the top of the frame.
             Rectangle tmp2 = new Rectangle(
                 powerMeter.X,
-                (int)(powerMeter.Y + MathHelper.Max((float)0.0, ((float)1.0 - power) * powerMeter.Height)),
+                (int)(powerMeter.Y + MathHelper.Max(0.0f, (1.0f - power) * powerMeter.Height)),
                 powerMeter.Width,
                 (int)(MathHelper.Min(power, 1.0f) * powerMeter.Height));
             spriteBatch.Draw(beerpongMeter, tmp2, tmp, Color.White);

@@ -53,7 +53,7 @@ namespace ZenvoDor
             GameOverBackground = beerpongParent.content.Load<Texture2D>("Beerpong/BeerpongGameOverBKGND");
             GameOverWinner = beerpongParent.content.Load<Texture2D>("Beerpong/BeerpongWinner");
             PlayerTextFont = beerpongParent.content.Load<SpriteFont>("Fonts/Motorwerk50");
-            PlayerTextFont.Spacing = (-7);
+            PlayerTextFont.Spacing = -7;
             // This entry only lets the menu base react; this screen's own key handling is in
             // HandleInput.
             MenuEntry signOutGameEntry = new MenuEntry("Press A");
@@ -162,7 +162,6 @@ namespace ZenvoDor
 
             if (ScreenManager.isGameInTrialMode())
             {
-                SpriteFont spriteFont = ScreenManager.Font;
                 string _String = "Trial";
                 double t = gameTime.TotalGameTime.TotalSeconds;
                 // Scale pulses between 0.9 and 1.1 with time; each colour channel uses its own
@@ -175,16 +174,15 @@ namespace ZenvoDor
                 double B = 0.1 + 0.6 * Math.Sin(t * 1.3);
                 Color pColor = new Color(TransitionAlpha * (float)R, TransitionAlpha * (float)G,
                                         TransitionAlpha * (float)B);
-                float sizeAdjust_ = graphics.Viewport.Width / 1280.0f;
                 // Both coordinates are fractions of the width, not the height, so the badge keeps
                 // the same spot relative to the width on any aspect ratio.
                 Vector2 pPos_ = new Vector2(0.2f*graphics.Viewport.Width, 0.13f*graphics.Viewport.Width);
-                Vector2 Size_ = spriteFont.MeasureString(_String) / 2f;
+                Vector2 Size_ = font.MeasureString(_String) / 2f;
 
                 // The angle is about -35 degrees in radians; it is repeated in the next call so
                 // the backing pass and the coloured pass stay aligned.
-                base.DrawString(1,spriteBatch, spriteFont, _String, pPos_, Size_, (float)scale * sizeAdjust_*1.7f, Color.Black, -0.61086524f);
-                spriteBatch.DrawString(spriteFont, _String, pPos_, pColor, -0.61086524f, Size_, (float)scale * sizeAdjust_*1.7f, SpriteEffects.None, 0);
+                base.DrawString(1,spriteBatch, font, _String, pPos_, Size_, (float)scale * sizeAdjust*1.7f, Color.Black, -0.61086524f);
+                spriteBatch.DrawString(font, _String, pPos_, pColor, -0.61086524f, Size_, (float)scale * sizeAdjust*1.7f, SpriteEffects.None, 0);
             }
 
             int teamSummaryStart = (int)(0.35f * graphics.Viewport.Width);

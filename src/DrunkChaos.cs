@@ -306,7 +306,7 @@ namespace ZenvoDor
         {
             float posX = (float)(area[areaNbr].x * rng.NextDouble() + area[areaNbr].x0 - 0.5 * area[areaNbr].x);
             float posZ = (float)(area[areaNbr].z * rng.NextDouble() + area[areaNbr].z0 - 0.5 * area[areaNbr].z);
-            float rotY = (float)((float)(2 * rng.NextDouble() * Math.PI));
+            float rotY = (float)(2 * rng.NextDouble() * Math.PI);
             Rectangle2D objectRect = biBRect;
             objectRect.x0 = posX;
             objectRect.z0 = posZ;
@@ -323,7 +323,7 @@ namespace ZenvoDor
         {
             float posX = (float)(area[areaNbr].x * rng.NextDouble() + area[areaNbr].x0 - 0.5 * area[areaNbr].x);
             float posZ = (float)(area[areaNbr].z * rng.NextDouble() + area[areaNbr].z0 - 0.5 * area[areaNbr].z);
-            float rotY = (float)((float)(2 * rng.NextDouble() * Math.PI));
+            float rotY = (float)(2 * rng.NextDouble() * Math.PI);
             Rectangle2D objectRect = pizzaBoxRect;
             objectRect.x0 = posX;
             objectRect.z0 = posZ;
@@ -339,7 +339,7 @@ namespace ZenvoDor
         /// </summary>
         private void AddNewTippedBeercan(float posX, float posZ, float rotY, int areaNbr)
         {
-            float rotX = (float)((float)(2 * rng.NextDouble() * Math.PI));
+            float rotX = (float)(2 * rng.NextDouble() * Math.PI);
             Rectangle2D objectRect = beercanTippedRect;
             objectRect.x0 = posX;
             objectRect.z0 = posZ;
@@ -375,7 +375,7 @@ namespace ZenvoDor
 
         private void AddNewTippedBeerBottle(float posX, float posZ, float rotY, int areaNbr)
         {
-            float rotX = (float)((float)(2 * rng.NextDouble() * Math.PI));
+            float rotX = (float)(2 * rng.NextDouble() * Math.PI);
             Rectangle2D objectRect = beerBottleTippedRect;
             objectRect.x0 = posX;
             objectRect.z0 = posZ;

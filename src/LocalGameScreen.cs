@@ -185,7 +185,7 @@ namespace ZenvoDor
                     {
                         PlayerInput player = players[p];
                         BeerPongPlayer bpplayer;
-                        bpplayer.playerName = "Player " + player.getPlayerNbr(); ;
+                        bpplayer.playerName = "Player " + player.getPlayerNbr();
                         bpplayer.playerType = BeerPongPlayerType.Human;
                         bpplayer.playerNbr = player.getPlayerIndex();
 
@@ -290,7 +290,7 @@ namespace ZenvoDor
                     {
                         PlayerInput player = players[p];
                         BeerPongPlayer bpplayer;
-                        bpplayer.playerName = "Player " + player.getPlayerNbr(); ;
+                        bpplayer.playerName = "Player " + player.getPlayerNbr();
                         bpplayer.playerType = BeerPongPlayerType.Human;
                         bpplayer.playerNbr = player.getPlayerIndex();
 

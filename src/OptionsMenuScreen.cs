@@ -262,9 +262,9 @@ namespace ZenvoDor
             for (int x = 0; x < options.Count; x++)
             {
                 if (x == selectedOption)
-                    selectionFade[x] = (float)Math.Min(selectionFade[x] + fadespeed, 1.0f);
+                    selectionFade[x] = Math.Min(selectionFade[x] + fadespeed, 1.0f);
                 else
-                    selectionFade[x] = (float)Math.Max(selectionFade[x] - fadespeed, 0);
+                    selectionFade[x] = Math.Max(selectionFade[x] - fadespeed, 0);
             }
         }
 
@@ -305,8 +305,6 @@ namespace ZenvoDor
             spriteBatch.DrawString(font, menuTitle, menuTitlePos, titleColor, 0, menuTitleOrigin, gameWidthScalar*menuTitleScale, SpriteEffects.None, 0);
 
             // Draw each menu entry in turn.
-            SpriteFont bf = ScreenManager.Font;
-
             double time = gameTime.TotalGameTime.TotalSeconds;
 
             // Ranges from 0 to 2, so at full selection fade the value text scales between 1.0 and
@@ -327,7 +325,7 @@ namespace ZenvoDor
                 Vector2 optionPosition = new Vector2(0.45f * graphics.Viewport.Width, (0.35f + 0.125f * i) * graphics.Viewport.Height);
                 // The origin is the full text width and half its height, so labels are right
                 // aligned on 45% of the width.
-                Vector2 optionTextOrigin = bf.MeasureString(optionText);
+                Vector2 optionTextOrigin = font.MeasureString(optionText);
                 optionTextOrigin.Y = optionTextOrigin.Y/2;
 
                 //Draw VUmeter
@@ -376,7 +374,7 @@ namespace ZenvoDor
 
                 Vector2 valuePosition = new Vector2(0.8f * graphics.Viewport.Width, (0.35f + 0.125f * i) * graphics.Viewport.Height);
                 // The value text is centred on its position at 80% of the width.
-                Vector2 valueOrigin = bf.MeasureString(curSetting)/2;
+                Vector2 valueOrigin = font.MeasureString(curSetting)/2;
 
                 // Add transition
                 if (ScreenState == ScreenState.TransitionOn)
@@ -394,10 +392,10 @@ namespace ZenvoDor
 
                 
                 DrawString(2, spriteBatch, font, optionText, optionPosition, optionTextOrigin, optionFontSize, Color.Black);
-                spriteBatch.DrawString(bf, optionText, optionPosition, optionColor, 0, optionTextOrigin, optionFontSize, SpriteEffects.None, 0);
+                spriteBatch.DrawString(font, optionText, optionPosition, optionColor, 0, optionTextOrigin, optionFontSize, SpriteEffects.None, 0);
 
                 DrawString(2, spriteBatch, font, curSetting, valuePosition, valueOrigin, valueFontSize, Color.Black);
-                spriteBatch.DrawString(bf, curSetting, valuePosition, optionColor, 0, valueOrigin, valueFontSize, SpriteEffects.None, 0);
+                spriteBatch.DrawString(font, curSetting, valuePosition, optionColor, 0, valueOrigin, valueFontSize, SpriteEffects.None, 0);
             }
 
             SpriteFont buttonFont = ScreenManager.GetButtonFont;

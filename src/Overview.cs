@@ -33,13 +33,13 @@ namespace ZenvoDor
 
             // Placed as fractions of the viewport so the map keeps its place at any resolution; at
             // 1280x720 it sits at 57,50 and is 154 by 619 pixels.
-            overviewRectangle = new Rectangle((int)(0.045f * (float)viewPort.Width),
-                                                (int)(0.07f * (float)viewPort.Height),
-                                                (int)(0.121f * (float)viewPort.Width),
-                                                (int)(0.86f * (float)viewPort.Height));
+            overviewRectangle = new Rectangle((int)(0.045f * viewPort.Width),
+                                                (int)(0.07f * viewPort.Height),
+                                                (int)(0.121f * viewPort.Width),
+                                                (int)(0.86f * viewPort.Height));
 
             // Sprite scale relative to a 1280-pixel-wide viewport: 1.0 at 1280, 1.5 at 1920.
-            scale = (float)viewPort.Width / 1280.0f;
+            scale = viewPort.Width / 1280.0f;
         }
 
         public void Draw(SpriteBatch spriteBatch, Vector3 ballPos, BeerPongTeam otherTeam, BeerPongTeam currentTeam)

@@ -41,7 +41,7 @@ namespace ZenvoDor
 
             // Solves v0² = g·d / (2cos²α (tanα - h/d)), where d is the Z distance and h the height
             // gain. Abs keeps a negative quotient out of Sqrt.
-            float sub1 = Trajectory.gravitation * (float)Math.Abs(target.Z - startBall.Z);
+            float sub1 = Trajectory.gravitation * Math.Abs(target.Z - startBall.Z);
             float sub2 = 2 * (float)Math.Pow(Math.Cos(alpha), 2) *
                          ((float)Math.Tan(alpha) - ((target.Y - startBall.Y) / Math.Abs(target.Z - startBall.Z)));
             float v0 = (float)Math.Sqrt(Math.Abs(sub1 / sub2));

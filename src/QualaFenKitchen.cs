@@ -215,7 +215,6 @@ namespace ZenvoDor
         private Model LoadModel(string assetName, ContentManager Content, float AmbientLightIntensity, Vector4 lightPos)
         {
             Model newModel = Content.Load<Model>(assetName);
-            Effect currentEffect;
 
             foreach (ModelMesh mesh in newModel.Meshes)
             {
@@ -235,8 +234,7 @@ namespace ZenvoDor
                     Vector3 SpecularColor = currentBasicEffect.SpecularColor;
                     Vector3 EmissiveColor = currentBasicEffect.EmissiveColor;
 
-                    currentEffect = lightningEffect.Clone();
-                    part.Effect = currentEffect;
+                    part.Effect = lightningEffect.Clone();
 
                     part.Effect.Parameters["AmbientLightIntensity"].SetValue(AmbientLightIntensity);
                     part.Effect.Parameters["ModelTexture"].SetValue(currentTexture);
@@ -264,8 +262,6 @@ namespace ZenvoDor
         private Model LoadModelBumpMap(string assetName, ContentManager Content, Texture2D normalMap, float bumpMapScaling, float bumpConstant, float AmbientLightIntensity)
         {
             Model newModel = Content.Load<Model>(assetName);
-            
-            Effect currentEffect;
 
             foreach (ModelMesh mesh in newModel.Meshes)
             {
@@ -280,8 +276,7 @@ namespace ZenvoDor
                     Vector3 DiffuseColor = currentBasicEffect.DiffuseColor;
                     Vector3 SpecularColor = currentBasicEffect.SpecularColor;
 
-                    currentEffect = lightningBumpMapEffect.Clone();
-                    part.Effect = currentEffect;
+                    part.Effect = lightningBumpMapEffect.Clone();
 
                     part.Effect.Parameters["AmbientLightIntensity"].SetValue(AmbientLightIntensity);
                     part.Effect.Parameters["ModelTexture"].SetValue(currentTexture);

@@ -195,7 +195,7 @@ namespace ZenvoDor
             GraphicsDevice.Clear(Color.GreenYellow);
 
             Viewport vp = GraphicsDevice.Viewport;
-            float screenScaling = ((float)vp.Width) / 1280f;
+            float screenScaling = vp.Width / 1280f;
 
             string text, timeStr;
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;

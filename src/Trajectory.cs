@@ -168,7 +168,7 @@ namespace ZenvoDor
 
                         //Sound and more
                         parent.ScreenManager.PlayTableBounceSound(velocity.Length());
-                        this.tableBounces = tableBounces + (1);
+                        this.tableBounces = tableBounces + 1;
                     }
                     if (cupBounce)
                     {
@@ -318,14 +318,14 @@ namespace ZenvoDor
                 // Neighbouring cups are one diameter apart, so their rims touch. The back row sits
                 // at x = ±0.1425 and ±0.0475.
                 tableCups[0] = new Vector3((float)(-1 * cupDiameter * 1.5), tableHeight, zOne);
-                tableCups[1] = new Vector3((float)(-1 * cupDiameter / 2), tableHeight, zOne);
-                tableCups[2] = new Vector3((float)(cupDiameter / 2), tableHeight, zOne);
+                tableCups[1] = new Vector3(-1 * cupDiameter / 2, tableHeight, zOne);
+                tableCups[2] = new Vector3(cupDiameter / 2, tableHeight, zOne);
                 tableCups[3] = new Vector3((float)(cupDiameter * 1.5), tableHeight, zOne);
-                tableCups[4] = new Vector3((float)(-1 * cupDiameter * 1), tableHeight, zTwo);
+                tableCups[4] = new Vector3(-1 * cupDiameter * 1, tableHeight, zTwo);
                 tableCups[5] = new Vector3(0, tableHeight, zTwo);
-                tableCups[6] = new Vector3((float)(cupDiameter), tableHeight, zTwo);
-                tableCups[7] = new Vector3((float)(-1 * cupDiameter / 2), tableHeight, zThree);
-                tableCups[8] = new Vector3((float)(cupDiameter / 2), tableHeight, zThree);
+                tableCups[6] = new Vector3(cupDiameter, tableHeight, zTwo);
+                tableCups[7] = new Vector3(-1 * cupDiameter / 2, tableHeight, zThree);
+                tableCups[8] = new Vector3(cupDiameter / 2, tableHeight, zThree);
                 tableCups[9] = new Vector3(0, tableHeight, zFour);
             }
             else if (tableCups.Count == 6)
@@ -348,11 +348,11 @@ namespace ZenvoDor
                     zThree = (tableDepth - (float)(cupDiameter * 3.5)) * -1;
 
                 }
-                tableCups[0] = new Vector3((float)(-1 * cupDiameter), tableHeight, zOne);
-                tableCups[1] = new Vector3((float)(0), tableHeight, zOne);
-                tableCups[2] = new Vector3((float)(cupDiameter), tableHeight, zOne);
-                tableCups[3] = new Vector3((float)(-1 * cupDiameter / 2), tableHeight, zTwo);
-                tableCups[4] = new Vector3((float)(cupDiameter / 2), tableHeight, zTwo);
+                tableCups[0] = new Vector3(-1 * cupDiameter, tableHeight, zOne);
+                tableCups[1] = new Vector3(0, tableHeight, zOne);
+                tableCups[2] = new Vector3(cupDiameter, tableHeight, zOne);
+                tableCups[3] = new Vector3(-1 * cupDiameter / 2, tableHeight, zTwo);
+                tableCups[4] = new Vector3(cupDiameter / 2, tableHeight, zTwo);
                 tableCups[5] = new Vector3(0f, tableHeight, zThree);
             }
             else if (tableCups.Count == 3)
@@ -368,9 +368,9 @@ namespace ZenvoDor
                     zOne = (tableDepth - (float)(cupDiameter * 1.5)) * -1;
                     zTwo = (tableDepth - (float)(cupDiameter * 2.5)) * -1;
                 }
-                tableCups[0] = new Vector3((float)(-1 * cupDiameter / 2), tableHeight, zOne);
-                tableCups[1] = new Vector3((float)(1 * cupDiameter / 2), tableHeight, zOne);
-                tableCups[2] = new Vector3((float)(0), tableHeight, zTwo);
+                tableCups[0] = new Vector3(-1 * cupDiameter / 2, tableHeight, zOne);
+                tableCups[1] = new Vector3(1 * cupDiameter / 2, tableHeight, zOne);
+                tableCups[2] = new Vector3(0, tableHeight, zTwo);
             }
         }
     }

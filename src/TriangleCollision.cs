@@ -231,7 +231,7 @@ namespace ZenvoDor
             float roott = GetLowestRoot(a, b, c);
             // f is the contact point's position along the edge: 0 at p1 and 1 at p2. When roott is
             // float.MaxValue, f is usually far outside [0, 1], so the hit is rejected.
-            float f = ((float)Vector3.Dot(edge, velocity) * roott - (float)Vector3.Dot(edge, baseToVertex)) / edge.LengthSquared();
+            float f = (Vector3.Dot(edge, velocity) * roott - Vector3.Dot(edge, baseToVertex)) / edge.LengthSquared();
             if (f >= 0 && f <= 1)
             {
                 distance = roott;
