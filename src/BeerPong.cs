@@ -412,41 +412,41 @@ namespace ZenvoDor
         /// </summary>
         public string GetPlayerStrings()
         {
-            string temp = "Player ";
+            string label = "Player ";
             for (int i = 0; i < players.Count; i++)
             {
                 if (players[i].playerType == BeerPongPlayerType.CPU)
                 {
-                    temp = "CPU";
+                    label = "CPU";
                     break;
                 }
-                string tmp = "";
+                string number = "";
                 if (players[i].playerNbr == PlayerIndex.One)
                 {
-                    tmp = "1";
+                    number = "1";
                 }
                 else if (players[i].playerNbr == PlayerIndex.Two)
                 {
-                    tmp = "2";
+                    number = "2";
                 }
                 else if (players[i].playerNbr == PlayerIndex.Three)
                 {
-                    tmp = "3";
+                    number = "3";
                 }
                 else
                 {
-                    tmp = "4";
+                    number = "4";
                 }
                 if (i == 0)
                 {
-                    temp += tmp;
+                    label += number;
                 }
                 else
                 {
-                    temp = temp + "," + tmp;
+                    label = label + "," + number;
                 }
             }
-            return temp;
+            return label;
         }
     }
 
@@ -495,15 +495,15 @@ namespace ZenvoDor
         /// </summary>
         public void UpdatePower(GameTime gameTime)
         {
-            double temp = gameTime.ElapsedGameTime.TotalMilliseconds;
-            double div = temp / PowerMeter.powerDuration;
+            double elapsed = gameTime.ElapsedGameTime.TotalMilliseconds;
+            double step = elapsed / PowerMeter.powerDuration;
             if (powerDirPositive)
             {
-                power += (float)div;
+                power += (float)step;
             }
             else
             {
-                power -= (float)div;
+                power -= (float)step;
             }
 
             // The direction flips only after the step that crossed the limit, so power can sit
@@ -518,24 +518,24 @@ namespace ZenvoDor
         {
             // The source is the bottom "power" share of the texture, so the bar fills upward. With
             // power 0.25 and a 400 px texture, the source starts at y 300 with height 100.
-            Rectangle tmp = new Rectangle(
+            Rectangle source = new Rectangle(
                 0,
                 (int)((1.0f - power) * beerpongMeter.Height),
                 beerpongMeter.Width,
                 (int)(power * beerpongMeter.Height));
 
             // Clamped so an overshoot above 1.0 never draws above the top of the frame.
-            Rectangle tmp2 = new Rectangle(
+            Rectangle destination = new Rectangle(
                 powerMeter.X,
                 (int)(powerMeter.Y + MathHelper.Max(0.0f, (1.0f - power) * powerMeter.Height)),
                 powerMeter.Width,
                 (int)(MathHelper.Min(power, 1.0f) * powerMeter.Height));
-            spriteBatch.Draw(beerpongMeter, tmp2, tmp, Color.White);
+            spriteBatch.Draw(beerpongMeter, destination, source, Color.White);
 
             // The frame is one pixel larger than the meter on every side.
-            Rectangle tmp3 = new Rectangle(powerMeter.X - 1, powerMeter.Y - 1, tmp2.Width + 2,
+            Rectangle frame = new Rectangle(powerMeter.X - 1, powerMeter.Y - 1, destination.Width + 2,
                                            powerMeter.Height + 2);
-            spriteBatch.Draw(beerpongMeterFrame, tmp3, Color.White);
+            spriteBatch.Draw(beerpongMeterFrame, frame, Color.White);
         }
     }
 }

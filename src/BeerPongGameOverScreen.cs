@@ -56,9 +56,9 @@ namespace ZenvoDor
             PlayerTextFont.Spacing = -7;
             // This entry only lets the menu base react; this screen's own key handling is in
             // HandleInput.
-            MenuEntry signOutGameEntry = new MenuEntry("Press A");
-            signOutGameEntry.Selected += OnCancel;
-            MenuEntries.Add(signOutGameEntry);
+            MenuEntry pressAEntry = new MenuEntry("Press A");
+            pressAEntry.Selected += OnCancel;
+            MenuEntries.Add(pressAEntry);
 
             // Transition on over a short time and off immediately.
             TransitionOnTime = TimeSpan.FromMilliseconds(600);
@@ -138,12 +138,12 @@ namespace ZenvoDor
             float sizeAdjust = graphics.Viewport.Width / 1280.0f;
             string GameOverStr;
             // Index 0 is always drawn in the left column and index 1 in the right, whatever the
-            // score; these names do not mean team 0 actually won.
-            BeerPongTeam winningTeam = parent.beerPongTeams[0];
-            BeerPongTeam loosingTeam = parent.beerPongTeams[1];
+            // score.
+            BeerPongTeam leftTeam = parent.beerPongTeams[0];
+            BeerPongTeam rightTeam = parent.beerPongTeams[1];
             // TransitionPosition runs from 1 (off) to 0 (fully on), so squaring it eases the
             // slide; at position 0.5 the title is lifted by a quarter of its resting height.
-            float pausedAlpha = (float)Math.Pow(TransitionPosition, 2);
+            float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
             
             GameOverStr = "GAME OVER";
 
@@ -152,7 +152,7 @@ namespace ZenvoDor
             Vector2 gameOverOrigin = GameOverFont.MeasureString(GameOverStr) / 2f;
             // At position 1 the title sits at Y = 0, the top edge, and it settles at 7% of the
             // height once the transition completes.
-            winCenterPoint.Y -= pausedAlpha * winCenterPoint.Y;
+            winCenterPoint.Y -= transitionOffset * winCenterPoint.Y;
             // The base overload draws a backing pass first, so it must come before the gold text
             // or it would cover it.
             base.DrawString(spriteBatch, GameOverFont, GameOverStr, winCenterPoint, gameOverOrigin, sizeAdjust);
@@ -162,7 +162,7 @@ namespace ZenvoDor
 
             if (ScreenManager.isGameInTrialMode())
             {
-                string _String = "Trial";
+                string trialText = "Trial";
                 double t = gameTime.TotalGameTime.TotalSeconds;
                 // Scale pulses between 0.9 and 1.1 with time; each colour channel uses its own
                 // frequency so the colour drifts instead of repeating at once.
@@ -176,13 +176,13 @@ namespace ZenvoDor
                                         TransitionAlpha * (float)B);
                 // Both coordinates are fractions of the width, not the height, so the badge keeps
                 // the same spot relative to the width on any aspect ratio.
-                Vector2 pPos_ = new Vector2(0.2f*graphics.Viewport.Width, 0.13f*graphics.Viewport.Width);
-                Vector2 Size_ = font.MeasureString(_String) / 2f;
+                Vector2 trialPosition = new Vector2(0.2f*graphics.Viewport.Width, 0.13f*graphics.Viewport.Width);
+                Vector2 trialOrigin = font.MeasureString(trialText) / 2f;
 
                 // The angle is about -35 degrees in radians; it is repeated in the next call so
                 // the backing pass and the coloured pass stay aligned.
-                base.DrawString(1,spriteBatch, font, _String, pPos_, Size_, (float)scale * sizeAdjust*1.7f, Color.Black, -0.61086524f);
-                spriteBatch.DrawString(font, _String, pPos_, pColor, -0.61086524f, Size_, (float)scale * sizeAdjust*1.7f, SpriteEffects.None, 0);
+                base.DrawString(1,spriteBatch, font, trialText, trialPosition, trialOrigin, (float)scale * sizeAdjust*1.7f, Color.Black, -0.61086524f);
+                spriteBatch.DrawString(font, trialText, trialPosition, pColor, -0.61086524f, trialOrigin, (float)scale * sizeAdjust*1.7f, SpriteEffects.None, 0);
             }
 
             int teamSummaryStart = (int)(0.35f * graphics.Viewport.Width);
@@ -204,7 +204,7 @@ namespace ZenvoDor
             int winningTeamNbr;
             // A tie puts the winner badge and WINNER label on the right-hand team, because only a
             // strictly higher left score counts as a left win.
-            if (winningTeam.score > loosingTeam.score)
+            if (leftTeam.score > rightTeam.score)
             {
                 WinnerPosition = new Vector2(teamSummaryCenter, 0.23f * graphics.Viewport.Height);
                 winningTeamNbr = 1;
@@ -217,62 +217,62 @@ namespace ZenvoDor
             
             spriteBatch.Draw(GameOverWinner,WinnerPosition,null,Color.White,0,new Vector2(GameOverWinner.Width/2,GameOverWinner.Height/2),1.15f*sizeAdjust,SpriteEffects.None,0);
 
-            Color yellow = new Color(255,153,00);
-            Color gold = Color.Yellow;
+            Color orange = new Color(255,153,00);
+            Color yellow = Color.Yellow;
             Color green = new Color(0, 200, 00);
             // Origin is the full width and half the height, so these labels are right-aligned to
             // teamSummaryStart and vertically centred on their row.
             Vector2 Origin = GameSummaryFont.MeasureString("GAMETIME:");
             Origin.Y -= 0.5f*Origin.Y;
             base.DrawString(1,spriteBatch, GameSummaryFont, "GAMETIME:", new Vector2( teamSummaryStart, Ysummary3) , Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, "GAMETIME:", new Vector2(teamSummaryStart, Ysummary3), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, "GAMETIME:", new Vector2(teamSummaryStart, Ysummary3), orange, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
             Origin = GameSummaryFont.MeasureString("SHOTS TAKEN:");
             Origin.Y -= 0.5f*Origin.Y;
             base.DrawString(1,spriteBatch, GameSummaryFont, "SHOTS TAKEN:", new Vector2(teamSummaryStart, Ysummary4), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, "SHOTS TAKEN:", new Vector2(teamSummaryStart, Ysummary4), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, "SHOTS TAKEN:", new Vector2(teamSummaryStart, Ysummary4), orange, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
             Origin = GameSummaryFont.MeasureString("TOTAL SCORE:");
             Origin.Y -= 0.5f*Origin.Y;
             base.DrawString(1,spriteBatch, GameSummaryFont, "TOTAL SCORE:", new Vector2(teamSummaryStart, Ysummary5), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, "TOTAL SCORE:", new Vector2(teamSummaryStart, Ysummary5), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, "TOTAL SCORE:", new Vector2(teamSummaryStart, Ysummary5), orange, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
             Origin = GameSummaryFont.MeasureString("ACCURACY:");
             Origin.Y -= 0.5f * Origin.Y;
             base.DrawString(1,spriteBatch, GameSummaryFont, "ACCURACY:", new Vector2(teamSummaryStart, Ysummary6), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, "ACCURACY:", new Vector2(teamSummaryStart, Ysummary6), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, "ACCURACY:", new Vector2(teamSummaryStart, Ysummary6), orange, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
 
-            string summary = winningTeam.teamName;
+            string summary = leftTeam.teamName;
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary1), Origin, 1.25f * sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary1), yellow, 0, Origin, 1.25f * sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary1), orange, 0, Origin, 1.25f * sizeAdjust, SpriteEffects.None, 0);
 
-            summary = winningTeam.GetPlayerStrings();
+            summary = leftTeam.GetPlayerStrings();
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary2), Origin, 0.8f * sizeAdjust, new Color(74, 12, 0));
             spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary2), new Color(204, 50, 50), 0, Origin, 0.8f * sizeAdjust, SpriteEffects.None, 0);
 
             // Only Minutes, Seconds and Milliseconds are shown, so a game lasting an hour or more
             // wraps the minutes; 1:02:03.004 would read 02:03:004.
-            summary = winningTeam.totalTime.Minutes.ToString("D2") + ":" + winningTeam.totalTime.Seconds.ToString("D2") + ":" + winningTeam.totalTime.Milliseconds.ToString("D3");
+            summary = leftTeam.totalTime.Minutes.ToString("D2") + ":" + leftTeam.totalTime.Seconds.ToString("D2") + ":" + leftTeam.totalTime.Milliseconds.ToString("D3");
             Origin = 0.5f*GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary3), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary3), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary3), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
-            summary = winningTeam.nbrOfThrows.ToString();
+            summary = leftTeam.nbrOfThrows.ToString();
             Origin = 0.5f*GameSummaryFont.MeasureString(summary);
             base.DrawString(1, spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary4), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary4), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary4), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
-            summary = winningTeam.score.ToString();
+            summary = leftTeam.score.ToString();
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary5), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary5), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary5), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
             float accuracy;
             // Zero throws would divide by zero, so accuracy is shown as 0.0% instead; 3 hits from
             // 8 throws reads 37.5%.
-            if (winningTeam.nbrOfThrows != 0)
+            if (leftTeam.nbrOfThrows != 0)
             {
-                accuracy = 100f * winningTeam.score / winningTeam.nbrOfThrows;
+                accuracy = 100f * leftTeam.score / leftTeam.nbrOfThrows;
             }
             else
             {
@@ -281,7 +281,7 @@ namespace ZenvoDor
             summary = accuracy.ToString("F1") +"%";
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary6), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary6), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryCenter, Ysummary6), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
             if (winningTeamNbr == 1)
             {
@@ -292,34 +292,34 @@ namespace ZenvoDor
             }
             
 
-            summary = loosingTeam.teamName;
+            summary = rightTeam.teamName;
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary1), Origin, 1.25f * sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary1), yellow, 0, Origin, 1.25f * sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary1), orange, 0, Origin, 1.25f * sizeAdjust, SpriteEffects.None, 0);
 
-            summary = loosingTeam.GetPlayerStrings();
+            summary = rightTeam.GetPlayerStrings();
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1, spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary2), Origin, 0.8f * sizeAdjust, new Color(74, 12, 0));
             spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary2), new Color(204, 50, 50), 0, Origin, 0.8f * sizeAdjust, SpriteEffects.None, 0);
 
-            summary = loosingTeam.totalTime.Minutes.ToString("D2") + ":" + loosingTeam.totalTime.Seconds.ToString("D2") + ":" + loosingTeam.totalTime.Milliseconds.ToString("D3");
+            summary = rightTeam.totalTime.Minutes.ToString("D2") + ":" + rightTeam.totalTime.Seconds.ToString("D2") + ":" + rightTeam.totalTime.Milliseconds.ToString("D3");
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary3), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary3), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary3), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
-            summary = loosingTeam.nbrOfThrows.ToString();
+            summary = rightTeam.nbrOfThrows.ToString();
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary4), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary4), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary4), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
-            summary = loosingTeam.score.ToString();
+            summary = rightTeam.score.ToString();
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary5), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary5), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary5), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
-            if (loosingTeam.nbrOfThrows != 0)
+            if (rightTeam.nbrOfThrows != 0)
             {
-                accuracy = 100f * loosingTeam.score / loosingTeam.nbrOfThrows;
+                accuracy = 100f * rightTeam.score / rightTeam.nbrOfThrows;
             }
             else
             {
@@ -328,7 +328,7 @@ namespace ZenvoDor
             summary = accuracy.ToString("F1") + "%";
             Origin = 0.5f * GameSummaryFont.MeasureString(summary);
             base.DrawString(1,spriteBatch, GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary6), Origin, sizeAdjust);
-            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary6), gold, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
+            spriteBatch.DrawString(GameSummaryFont, summary, new Vector2(teamSummaryMiddle, Ysummary6), yellow, 0, Origin, sizeAdjust, SpriteEffects.None, 0);
 
 
 
@@ -351,12 +351,12 @@ namespace ZenvoDor
             summary = ScreenManager.isGameInTrialMode() ? "\x83 Buy Game \x80 Done  \x82 Rematch" : "\x80 Done  \x82 Rematch";
             // The origin is the full measured size, so the prompt's bottom-right corner is
             // anchored at 95% across and down the background rectangle.
-            Vector2 xyo = GameOverChooseFont.MeasureString(summary);
+            Vector2 promptOrigin = GameOverChooseFont.MeasureString(summary);
             Vector2 position = new Vector2((rect.X + (rect.Width * 0.95f)), (rect.Y + rect.Height * 0.95f));
             // The backing pass uses the button background font but is measured with the button
             // font; the two fonts need matching glyph sizes or the layers will not line up.
-            base.DrawString(1,spriteBatch, sFont, summary, position, xyo, sizeAdjust * 0.9f);
-            spriteBatch.DrawString(GameOverChooseFont, summary, position, Color.White, 0, xyo, sizeAdjust * 0.9f, SpriteEffects.None, 0);
+            base.DrawString(1,spriteBatch, sFont, summary, position, promptOrigin, sizeAdjust * 0.9f);
+            spriteBatch.DrawString(GameOverChooseFont, summary, position, Color.White, 0, promptOrigin, sizeAdjust * 0.9f, SpriteEffects.None, 0);
             
 
             spriteBatch.End();

@@ -385,8 +385,8 @@ namespace ZenvoDor
 
             // Draw each menu entry in turn.
 
-            SpriteFont font2 = ScreenManager.GetButtonFont;
-            SpriteFont font3 = ScreenManager.GetButtonBkgndFont;
+            SpriteFont buttonFont = ScreenManager.GetButtonFont;
+            SpriteFont buttonBkgndFont = ScreenManager.GetButtonBkgndFont;
             double time = gameTime.TotalGameTime.TotalSeconds;
 
             // The scale oscillates between 1.0 and 1.1 with a period of 2π/5, about 1.26 s. Only
@@ -409,20 +409,20 @@ namespace ZenvoDor
                 // NCAlpha dims disconnected seats. It is squared below for the outline, so 0.45
                 // gives about 0.2.
                 float NCAlpha = 1.0f;
-                Color col = Color.Black;
-                Color col2 = Color.Orange * TransitionAlpha;
+                Color outlineColor = Color.Black;
+                Color textColor = Color.Orange * TransitionAlpha;
 
                 if (!players[p].isPlayerConnected())
                 {
                     text = "NOT CONNECTED";
                     NCAlpha = 0.45f;
-                    col *= 0.45f;
-                    col2 = Color.White * 0.45f;
+                    outlineColor *= 0.45f;
+                    textColor = Color.White * 0.45f;
                 }
                 else if (!players[p].hasPlayerJoined())
                 {
                     text = "\u0080 Join";
-                    col2 = Color.White * TransitionAlpha;
+                    textColor = Color.White * TransitionAlpha;
                 }
 
                 if (players[p].getPlayerNbr() == selectedPlayer)
@@ -431,7 +431,7 @@ namespace ZenvoDor
                 // Rows are 18.5% of the height apart, starting at 30%: 30%, 48.5%, 67% and 85.5%.
                 // Each gamepad icon sits 8% above its label.
                 Vector2 textPos = new Vector2(xPos, (0.30f + 0.185f * p) * graphics.Viewport.Height);
-                Vector2 textOrigin = font2.MeasureString(text) / 2;
+                Vector2 textOrigin = buttonFont.MeasureString(text) / 2;
 
                 // The labels slide in from the left while the screen transitions on, and slide out
                 // twice as far to the right while it transitions off.
@@ -440,8 +440,8 @@ namespace ZenvoDor
                 else
                     textPos.X += transitionOffset * 512;
 
-                DrawString(1, spriteBatch, font3, text, textPos, textOrigin, sizeScrng * scale, col);
-                spriteBatch.DrawString(font2, text, textPos, col2, 0, textOrigin,
+                DrawString(1, spriteBatch, buttonBkgndFont, text, textPos, textOrigin, sizeScrng * scale, outlineColor);
+                spriteBatch.DrawString(buttonFont, text, textPos, textColor, 0, textOrigin,
                                    sizeScrng * scale, SpriteEffects.None, 0);
 
                 Vector2 gamepadPos = new Vector2(xPos, (0.22f + 0.185f * p) * graphics.Viewport.Height);
@@ -467,11 +467,11 @@ namespace ZenvoDor
             Vector2 confirmPos = new Vector2(0.945f * graphics.Viewport.Width, 0.95f * graphics.Viewport.Height);
             // The origin is the full text size, so the text's bottom-right corner is anchored at
             // 94.5% by 95% of the viewport.
-            Vector2 confirmOrigin = font2.MeasureString(confirm);
-            DrawString(1, spriteBatch, font3, confirm, confirmPos,
+            Vector2 confirmOrigin = buttonFont.MeasureString(confirm);
+            DrawString(1, spriteBatch, buttonBkgndFont, confirm, confirmPos,
                 confirmOrigin, 0.9f * sizeScrng, Color.Black * TransitionAlpha);
 
-            spriteBatch.DrawString(font2, confirm, confirmPos, Color.White * TransitionAlpha, 0,
+            spriteBatch.DrawString(buttonFont, confirm, confirmPos, Color.White * TransitionAlpha, 0,
                 confirmOrigin, 0.9f * sizeScrng, SpriteEffects.None, 0);
 
             spriteBatch.End();
@@ -538,26 +538,25 @@ namespace ZenvoDor
 
             Color[] colorData = new Color[xboxGamepad.Width * xboxGamepad.Height];
             Color[] dataHolder = new Color[1];
-            Rectangle temp = new Rectangle(0, 0, 1, 1);
+            Rectangle pixel = new Rectangle(0, 0, 1, 1);
 
-            // h walks the columns (x) and w walks the rows (y). The index h + w * Width is
-            // row-major, matching what SetData expects.
-            for (int h = 0; h < xboxGamepad.Width; h++)
+            // The index x + y * Width is row-major, matching what SetData expects.
+            for (int x = 0; x < xboxGamepad.Width; x++)
             {
-                for (int w = 0; w < xboxGamepad.Height; w++)
+                for (int y = 0; y < xboxGamepad.Height; y++)
                 {
-                    temp.X = h;
-                    temp.Y = w;
+                    pixel.X = x;
+                    pixel.Y = y;
 
                     // This reads one pixel per GetData call, which costs Width * Height calls per
                     // texture. It runs once per seat on activation.
-                    xboxGamepad.GetData(0, temp, dataHolder, 0, 1);
+                    xboxGamepad.GetData(0, pixel, dataHolder, 0, 1);
                     // Only pixels exactly equal to Color.Transparent stay clear. Any partly
                     // transparent edge pixel becomes fully bkgndColor.
                     if (dataHolder[0] == Color.Transparent)
-                        colorData[h + w * xboxGamepad.Width] = Color.Transparent;
+                        colorData[x + y * xboxGamepad.Width] = Color.Transparent;
                     else
-                        colorData[h + w * xboxGamepad.Width] = bkgndColor;
+                        colorData[x + y * xboxGamepad.Width] = bkgndColor;
                 }
             }
 

@@ -313,7 +313,7 @@ namespace ZenvoDor
 
             // This is the pixel height of one row of the 11 row meter strip. A 220 px tall texture
             // gives 20 px rows.
-            int VUmeterNbrOfLevels = VUmeter.Bounds.Height / 11;
+            int VUmeterLevelHeight = VUmeter.Bounds.Height / 11;
 
             for (int i = 0; i < options.Count; i++)
             {
@@ -330,11 +330,11 @@ namespace ZenvoDor
 
                 //Draw VUmeter
 
-                Rectangle VUpartOfSprite = new Rectangle(0, optionValueNumber[i] * VUmeterNbrOfLevels, VUmeter.Bounds.Width, VUmeterNbrOfLevels);
+                Rectangle VUpartOfSprite = new Rectangle(0, optionValueNumber[i] * VUmeterLevelHeight, VUmeter.Bounds.Width, VUmeterLevelHeight);
 
                 // The source row is picked by value times row height. With 20 px rows, value 3
                 // reads rows 60 to 80.
-                Rectangle VUdrawBox = new Rectangle(0,0,VUmeter.Bounds.Width,VUmeterNbrOfLevels);
+                Rectangle VUdrawBox = new Rectangle(0,0,VUmeter.Bounds.Width,VUmeterLevelHeight);
                 VUdrawBox.Width = (int)(gameWidthScalar * VUdrawBox.Width);
                 VUdrawBox.Height = (int)(gameWidthScalar * VUdrawBox.Height);
 

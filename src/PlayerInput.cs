@@ -86,10 +86,10 @@ namespace ZenvoDor
         {
             // Moves one step left: right (2) to none (0), then none to left (1). Returns true only
             // if the team changed. Nothing moves once ready or before joining.
-            bool temp = true;
+            bool changed = true;
             if (!isConnected || !hasJoined || isReady)
             {
-                temp = false;
+                changed = false;
             }
             else if (team == 2)
             {
@@ -101,18 +101,18 @@ namespace ZenvoDor
             }
             else
             {
-                temp = false;
+                changed = false;
             }
-            return temp;//Return boolean attribute value of left unless on left do nothing
+            return changed;//Return boolean attribute value of left unless on left do nothing
         }
         //If the player wants to move right
         public bool Right()
         {
             // Mirror of Left: left (1) to none (0), then none to right (2).
-            bool temp = true;
+            bool changed = true;
             if (!isConnected || !hasJoined || isReady)
             {
-                temp = false;
+                changed = false;
             }
             else if (team == 1)
             {
@@ -124,46 +124,46 @@ namespace ZenvoDor
             }
             else
             {
-                temp = false;
+                changed = false;
             }
-            return temp;
+            return changed;
         }
         //the player wants to accept
         public bool Accept()
         {
             // The first Accept joins and the second readies. Readying needs a side chosen. Returns
             // true only when the state changed.
-            bool temp = false;
+            bool changed = false;
             if (!isConnected)
             {
-                temp = false;
+                changed = false;
             }
             else if (!hasJoined)
             {
                 hasJoined = true;
-                temp = true;
+                changed = true;
             }
             else if (!isReady && hasJoined && team != 0)
             {
                 isReady = true;
-                temp = true;
+                changed = true;
             }
-            return temp;
+            return changed;
         }
         //the player wants to back out of the ready state
         public bool Back(PlayerIndex? ControllingPlayer)
         {
             // Undoes one step: ready back to joined, then joined back to out of the lobby. The
             // controlling player cannot leave; with no controlling player, any pad can.
-            bool temp = false;
+            bool changed = false;
             if (!isConnected)
             {
-                temp = false;
+                changed = false;
             }
             else if (isReady)
             {
                 isReady = false;
-                temp = true;
+                changed = true;
             }
             else if (hasJoined)
             {
@@ -171,10 +171,10 @@ namespace ZenvoDor
                 {
                     hasJoined = false;
                     team = 0;
-                    temp = true;
+                    changed = true;
                 }
             }
-            return temp;
+            return changed;
         }
         public PlayerIndex getPlayerIndex()
         {

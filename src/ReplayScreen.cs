@@ -26,7 +26,7 @@ namespace ZenvoDor
         SpriteFont hugeFont;
 
         Matrix projection;
-        QualaFenKitchen kitchen1S;
+        QualaFenKitchen kitchen;
         Overview overview;
         ReplayData replayData;
 
@@ -36,10 +36,10 @@ namespace ZenvoDor
         InputAction playReplayAction;
         InputAction exitReplayAction;
 
-        public ReplayScreen(ReplayData replayData, QualaFenKitchen kitchen1S)
+        public ReplayScreen(ReplayData replayData, QualaFenKitchen kitchen)
         {
             this.replayData = replayData;
-            this.kitchen1S = kitchen1S;
+            this.kitchen = kitchen;
 
             // Both transitions take half a second, and that feeds TransitionPosition and
             // TransitionAlpha in the fade at the end of Draw.
@@ -209,9 +209,9 @@ namespace ZenvoDor
             Matrix view = replayData.getView();
             Vector3 viewVector = replayData.viewVector();
 
-            kitchen1S.Draw(view, projection, viewVector);
-            kitchen1S.DrawReplayCups(replayData.cupsPos, view, projection, viewVector);
-            kitchen1S.DrawBall(replayData.getBallPos(), view, projection, viewVector);
+            kitchen.Draw(view, projection, viewVector);
+            kitchen.DrawReplayCups(replayData.cupsPos, view, projection, viewVector);
+            kitchen.DrawBall(replayData.getBallPos(), view, projection, viewVector);
             GraphicsDevice.DepthStencilState = DepthStencilState.None;
             TimeSpan time = TimeSpan.FromMilliseconds((float)replayData.time);
             // Shows only seconds and milliseconds, so the minutes are dropped. For example, 65 250

@@ -145,18 +145,18 @@ namespace ZenvoDor
                 else
                 {
                     Vector3 newVelocity;
-                    Vector3 tempBallPos;
+                    Vector3 stepDelta;
                     bool tableBounce;
                     bool cupBounce;
 
                     collisionDetection.Step(ballPos, velocity,
                         parent.beerPongTeams[parent.currentTeam].cups,
                         parent.beerPongTeams[parent.otherTeam].cups,
-                        out newVelocity, out tempBallPos,
+                        out newVelocity, out stepDelta,
                         out tableBounce, out cupBounce);
 
                     // Step returns a displacement, not a new position.
-                    ballPos += tempBallPos;
+                    ballPos += stepDelta;
                     // One replay point per step, which is why replayShot.Count serves as the
                     // sound's time.
                     replayShot.Add(ballPos);
@@ -179,12 +179,12 @@ namespace ZenvoDor
                     }
 
                     //Check if scored
-                    int teamID=0;
-                    // teamID goes to the result screen on a hit; every miss passes -1 instead.
+                    int cupNbr=0;
+                    // cupNbr goes to the result screen on a hit; every miss passes -1 instead.
                     InCup scoreCheck = collisionDetection.CheckIfScored(ballPos,
                         this.parent.beerPongTeams[parent.currentTeam].cups,
                         this.parent.beerPongTeams[parent.otherTeam].cups,
-                        out teamID);
+                        out cupNbr);
                     if(scoreCheck==InCup.InTarget)
                     {
                         // Each outcome stops the ball, records the throw, pushes a result screen
@@ -212,7 +212,7 @@ namespace ZenvoDor
                         {
                             // The game is not over
                             this.parent.beerPongTeams[parent.currentTeam].AddThrowData(totalThrowTime, 1, 1);
-                            this.parent.ScreenManager.AddScreen(new BeerPongScreen(teamID, this, team), null);//turn over, ok, one cup destroyed
+                            this.parent.ScreenManager.AddScreen(new BeerPongScreen(cupNbr, this, team), null);//turn over, ok, one cup destroyed
                             return;
                         }
                     }

@@ -139,11 +139,10 @@ namespace ZenvoDor
             Vector3 ABCrossAC = Vector3.Cross(AB, AC);
             if (Vector3.Dot(ABCrossAP, ABCrossAC) < 0)
                 return false;
-            // This is the length of the cross product, twice the triangle area, and not an inverse
-            // square root.
-            float inverseSqrtACCrossAB = ABCrossAC.Length();
-            float gamma = ACCrossAP.Length() / inverseSqrtACCrossAB;
-            float beta = ABCrossAP.Length() / inverseSqrtACCrossAB;
+            // The length of the cross product is twice the triangle's area.
+            float lengthABCrossAC = ABCrossAC.Length();
+            float gamma = ACCrossAP.Length() / lengthABCrossAC;
+            float beta = ABCrossAP.Length() / lengthABCrossAC;
             return (gamma <= 1) && (beta <= 1) && (gamma + beta <= 1);
         }
 
@@ -228,15 +227,15 @@ namespace ZenvoDor
             float b = edge.LengthSquared() * 2 * Vector3.Dot(velocity, baseToVertex) - 2 * Vector3.Dot(edge, velocity) * Vector3.Dot(edge, baseToVertex);
             float c = edge.LengthSquared() * (TrackBuilder.bettyRad * TrackBuilder.bettyRad - baseToVertex.LengthSquared()) + (float)Math.Pow(Vector3.Dot(edge, baseToVertex), 2);
 
-            float roott = GetLowestRoot(a, b, c);
-            // f is the contact point's position along the edge: 0 at p1 and 1 at p2. When roott is
+            float root = GetLowestRoot(a, b, c);
+            // f is the contact point's position along the edge: 0 at p1 and 1 at p2. When root is
             // float.MaxValue, f is usually far outside [0, 1], so the hit is rejected.
-            float f = (Vector3.Dot(edge, velocity) * roott - Vector3.Dot(edge, baseToVertex)) / edge.LengthSquared();
+            float f = (Vector3.Dot(edge, velocity) * root - Vector3.Dot(edge, baseToVertex)) / edge.LengthSquared();
             if (f >= 0 && f <= 1)
             {
-                distance = roott;
+                distance = root;
                 Vector3 intersectPoint = p1 + f * edge;
-                Vector3 reflectDestination = basePoint + velocity * roott;
+                Vector3 reflectDestination = basePoint + velocity * root;
                 reflectionNormal = reflectDestination - intersectPoint;
             }
 
