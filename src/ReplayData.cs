@@ -105,7 +105,7 @@ namespace ZenvoDor
                     time += 1;
                     // Clamping stops time at the last sample, so extra steps in one frame cannot
                     // run past the end. An empty shot list would clamp to -1.
-                    time = (int)MathHelper.Clamp(time, 0, shot.Count - 1);
+                    time = MathHelper.Clamp(time, 0, shot.Count - 1);
                     foreach (ReplaySound s in sound)
                     {
                         // Every sound on a step passed this frame is reported, but only one

@@ -84,14 +84,12 @@ namespace ZenvoDor
                 buttonFontBkgnd = ScreenManager.GetButtonBkgndFont;
                 hugeFont = ScreenManager.GetHugeFont;
 
-                // once the load has finished, we use ResetElapsedTime to tell the game's
-                // timing mechanism that we have just finished a very long frame, and that
-                // it should not try to catch up.
                 projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45f), 1.66666666f, 0.5f, 100f);
 
                 overview = new Overview(content, ScreenManager);
-                // This runs after all loading is done, so the long load frame is not treated as
-                // time the game has to catch up.
+                // once the load has finished, we use ResetElapsedTime to tell the game's
+                // timing mechanism that we have just finished a very long frame, and that
+                // it should not try to catch up.
                 ScreenManager.Game.ResetElapsedTime();
             }            
         }
